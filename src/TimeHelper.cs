@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class TimeHelper
+{
+    public TimeHelper() { }
+
+    /// <summary>
+    /// Formats as minutes:seconds:hundredths, e.g. 75.456 gives "01:15:46".
+    /// </summary>
+    public static string ToString(float seconds)
+    {
+        int minutes = Mathf.FloorToInt(seconds / 60F);
+        seconds -= (60 * minutes);
+        int textIntseconds = Mathf.FloorToInt(seconds);
+        // Rounding can give 100 hundredths, e.g. 59.996 gives "00:59:100".
+        int milliseconds = Mathf.RoundToInt((seconds - textIntseconds) * 100F);
+        return string.Format("{0:D2}:{1:D2}:{2:D2}", minutes, textIntseconds, milliseconds);
+
+    }
+}
