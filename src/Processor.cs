@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 
-public class TickEvent : UnityEvent<float> { }
-public class IngEvent : UnityEvent<List<IngredientConfig>> { }
-public class ProcessEvent : UnityEvent<Recipe> { }
-public class CodeChangeEvent : UnityEvent<string> { }
 
 [RequireComponent(typeof(Interactable))]
 [RequireComponent(typeof(ProcessorDisplay))]

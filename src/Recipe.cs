@@ -15,6 +15,8 @@ public partial class Recipe {
     public Recipe(List<IngredientConfig> input, float timer, IngredientConfig output) : this(input, timer, null, output) { }
     public Recipe(List<IngredientConfig> input, string code, IngredientConfig output) : this(input, 0f, code, output) { }
 
+    public Recipe(List<IngredientConfig> input, float timer, string code, IngredientConfig output) : this(input, timer, code, new List<IngredientConfig> { output }) { }
+
     public Recipe(List<IngredientConfig> input, float timer, string code, List<IngredientConfig> output) {
         this.input = input;
         this.timer = timer;

@@ -1,0 +1,141 @@
+using System;
+using System.Globalization;
+using System.IO;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityStandardAssets.Characters.FirstPerson;
+
+/// <summary>
+/// The commands the example reads, one per line: wait, key, hold, release, click, set, hover, goto
+/// and screen ('#' starts a comment).
+/// </summary>
+public static class Commands
+{
+    public static TextWriter output = Console.Out;
+
+    public static void Run(TextReader input)
+    {
+        string line;
+        while (!Host.quitRequested && (line = input.ReadLine()) != null)
+        {
+            Execute(line);
+        }
+    }
+
+    public static void Execute(string line)
+    {
+        int hash = line.IndexOf('#');
+        if (hash >= 0) line = line.Substring(0, hash);
+        line = line.Trim();
+        if (line.Length == 0 || Host.quitRequested) return;
+        int space = line.IndexOf(' ');
+        string command = space < 0 ? line : line.Substring(0, space);
+        string arg = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+        switch (command)
+        {
+            case "wait":
+                Host.Run(float.Parse(arg, CultureInfo.InvariantCulture));
+                break;
+            case "key":
+                Host.PressKey(Key(arg));
+                Host.Frame();
+                Host.ReleaseKey(Key(arg));
+                Host.Frame();
+                break;
+            case "hold":
+                Host.PressKey(Key(arg));
+                Host.Frame();
+                break;
+            case "release":
+                Host.ReleaseKey(Key(arg));
+                Host.Frame();
+                break;
+            case "click":
+                Click(Find(arg));
+                Host.Frame();
+                break;
+            case "set":
+                int last = arg.LastIndexOf(' ');
+                Set(Find(arg.Substring(0, last)), arg.Substring(last + 1));
+                Host.Frame();
+                break;
+            case "hover":
+                EventSystem.MovePointer(arg == "none" ? null : Find(arg));
+                Host.Frame();
+                break;
+            case "goto":
+                GoTo(Find(arg));
+                Host.Frame();
+                break;
+            case "screen":
+                Screen();
+                break;
+            default:
+                throw new ArgumentException("Unknown command: " + command);
+        }
+    }
+
+    private static KeyCode Key(string name)
+    {
+        return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+    }
+
+    private static GameObject Find(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        if (go == null) throw new ArgumentException("No active object named " + name);
+        return go;
+    }
+
+    private static void Click(GameObject go)
+    {
+        Button button = go.GetComponent<Button>();
+        Toggle toggle = go.GetComponent<Toggle>();
+        if (button != null) button.Press();
+        else if (toggle != null) toggle.Press();
+        else throw new ArgumentException(go.name + " has no Button");
+    }
+
+    private static void Set(GameObject go, string value)
+    {
+        Slider slider = go.GetComponent<Slider>();
+        Toggle toggle = go.GetComponent<Toggle>();
+        Dropdown dropdown = go.GetComponent<Dropdown>();
+        if (slider != null) slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+        else if (toggle != null) toggle.isOn = value == "on" || value == "true" || value == "1";
+        else if (dropdown != null) dropdown.value = int.Parse(value, CultureInfo.InvariantCulture);
+        else throw new ArgumentException(go.name + " has no Slider, Toggle or Dropdown");
+    }
+
+    /// <summary>Puts the player a step in front of the target, facing it.</summary>
+    private static void GoTo(GameObject target)
+    {
+        var player = UnityEngine.Object.FindObjectOfType<FirstPersonController>();
+        Transform body = player.transform;
+        Camera cam = player.GetComponentInChildren<Camera>();
+        Interactable interactable = target.GetComponent<Interactable>();
+        Vector3 focus = interactable != null ? interactable.GetFocusPoint() : target.transform.position;
+        Vector3 away = body.position - focus;
+        away.y = 0f;
+        if (away.sqrMagnitude < 1e-6f) away = -Vector3.forward;
+        float step = 0.7f * body.localScale.y;
+        Vector3 position = focus + away.normalized * step;
+        body.position = new Vector3(position.x, body.position.y, position.z);
+        Vector3 look = focus - cam.transform.position;
+        body.rotation = Quaternion.LookRotation(new Vector3(look.x, 0f, look.z));
+        cam.transform.localRotation = Quaternion.Euler(-Mathf.Atan2(look.y, new Vector2(look.x, look.z).magnitude) * Mathf.Rad2Deg, 0f, 0f);
+        player.GetMouseLook().Init(body, cam.transform);
+    }
+
+    private static void Screen()
+    {
+        foreach (GameObject go in Host.SceneObjects())
+        {
+            if (!go.activeInHierarchy) continue;
+            foreach (Text t in go.GetComponents<Text>()) output.WriteLine(go.name + ": " + t.text);
+            foreach (TextMeshProUGUI t in go.GetComponents<TextMeshProUGUI>()) output.WriteLine(go.name + ": " + t.text);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Builds the Main scene as Unity would load it.
+/// </summary>
+public static class MainScene
+{
+    public static void Build()
+    {
+    }
+}

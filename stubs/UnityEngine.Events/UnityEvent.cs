@@ -1,0 +1,62 @@
+// Stand-in for UnityEngine.Events: UnityEvent and its generic forms. Invoke works on a copy of the
+// listeners, so a listener may remove itself.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        private readonly List<Delegate> listeners = new List<Delegate>();
+
+        protected void Add(Delegate call) { listeners.Add(call); }
+        protected void Remove(Delegate call)
+        {
+            int i = listeners.FindIndex(d => d.Equals(call));
+            if (i >= 0) listeners.RemoveAt(i);
+        }
+        protected Delegate[] Calls() { return listeners.ToArray(); }
+
+        public void RemoveAllListeners() { listeners.Clear(); }
+        public int GetListenerCount() { return listeners.Count; }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { Add(call); }
+        public void RemoveListener(UnityAction call) { Remove(call); }
+        public void Invoke()
+        {
+            foreach (Delegate d in Calls()) ((UnityAction)d)();
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
+        public void Invoke(T0 arg0)
+        {
+            foreach (Delegate d in Calls()) ((UnityAction<T0>)d)(arg0);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) { Add(call); }
+        public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            foreach (Delegate d in Calls()) ((UnityAction<T0, T1>)d)(arg0, arg1);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the post-processing stack's GraphicsUtils: only Destroy, which MaterialFactory uses.
+namespace UnityEngine.PostProcessing
+{
+    public static class GraphicsUtils
+    {
+        public static void Destroy(Object obj)
+        {
+            if (obj != null)
+            {
+                Object.Destroy(obj);
+            }
+        }
+    }
+}

@@ -1,0 +1,404 @@
+// Stand-in for UnityEngine's rendering, audio and animation pieces (Camera, Renderer, Material,
+// Shader, textures, Font, AudioSource, AudioClip, Animator, Animation, Canvas, CanvasGroup). It draws
+// and plays nothing: each keeps what was set or played so the game can read it back.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        public float fieldOfView = 60f;
+        public float nearClipPlane = 0.3f;
+        public float farClipPlane = 1000f;
+        public float depth;
+        public RenderTexture targetTexture;
+        /// <summary>How many times Render was called; the stand-in draws nothing.</summary>
+        public int renderCount;
+
+        public static Camera main
+        {
+            get
+            {
+                foreach (Object o in Host.FindAll(typeof(Camera)))
+                {
+                    var cam = (Camera)o;
+                    if (cam.enabled && cam.CompareTag("MainCamera")) return cam;
+                }
+                return null;
+            }
+        }
+
+        public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
+        public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
+
+        public void Render() { renderCount++; }
+
+        /// <summary>A pinhole projection: pixels from the bottom left, z the distance in front of the camera.</summary>
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float z = local.z;
+            float halfHeight = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * Mathf.Abs(z);
+            float aspect = (float)pixelWidth / pixelHeight;
+            if (halfHeight <= 0f) return new Vector3(pixelWidth * 0.5f, pixelHeight * 0.5f, z);
+            float x = (local.x / (halfHeight * aspect) + 1f) * 0.5f * pixelWidth;
+            float y = (local.y / halfHeight + 1f) * 0.5f * pixelHeight;
+            return new Vector3(x, y, z);
+        }
+    }
+
+    public class Shader : Object
+    {
+        private static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
+        internal static readonly HashSet<string> known = new HashSet<string> { "Standard", "Unlit/Color", "UI/Default", "Sprites/Default" };
+
+        /// <summary>The shader of that name if the build has it, else null.</summary>
+        public static Shader Find(string name)
+        {
+            return known.Contains(name) ? new Shader { name = name } : null;
+        }
+
+        public static int PropertyToID(string name)
+        {
+            int id;
+            if (!ids.TryGetValue(name, out id))
+            {
+                id = ids.Count + 1;
+                ids[name] = id;
+            }
+            return id;
+        }
+    }
+
+    public class Material : Object
+    {
+        private readonly Dictionary<int, object> properties = new Dictionary<int, object>();
+        public Shader shader;
+        public int renderQueue = 2000;
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+            name = string.Empty;
+        }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            name = source.name;
+            renderQueue = source.renderQueue;
+            foreach (var p in source.properties) properties[p.Key] = p.Value;
+        }
+
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+
+        private T Get<T>(int id, T fallback)
+        {
+            object v;
+            return properties.TryGetValue(id, out v) && v is T ? (T)v : fallback;
+        }
+
+        public bool HasProperty(string name) { return properties.ContainsKey(Shader.PropertyToID(name)); }
+        public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
+        public void SetColor(int id, Color value) { properties[id] = value; }
+        public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
+        public Color GetColor(int id) { return Get(id, Color.white); }
+        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
+        public void SetFloat(int id, float value) { properties[id] = value; }
+        public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
+        public float GetFloat(int id) { return Get(id, 0f); }
+        public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
+        public void SetTexture(int id, Texture value) { properties[id] = value; }
+        public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
+        public Texture GetTexture(int id) { return Get<Texture>(id, null); }
+        public void EnableKeyword(string keyword) { properties[Shader.PropertyToID("keyword:" + keyword)] = true; }
+        public void DisableKeyword(string keyword) { properties.Remove(Shader.PropertyToID("keyword:" + keyword)); }
+    }
+
+    public class Renderer : Component
+    {
+        public Material sharedMaterial;
+        [SerializeField] private bool m_Enabled = true;
+        private bool ownsMaterial;
+
+        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+
+        /// <summary>The renderer's own copy of its material, made on first use.</summary>
+        public Material material
+        {
+            get
+            {
+                if (!ownsMaterial)
+                {
+                    sharedMaterial = sharedMaterial != null ? new Material(sharedMaterial) : new Material(Shader.Find("Standard"));
+                    ownsMaterial = true;
+                }
+                return sharedMaterial;
+            }
+            set
+            {
+                sharedMaterial = value;
+                ownsMaterial = true;
+            }
+        }
+
+        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+    }
+
+    public class MeshRenderer : Renderer { }
+    public class SkinnedMeshRenderer : Renderer { }
+
+    public class Mesh : Object { }
+
+    public class MeshFilter : Component
+    {
+        public Mesh sharedMesh;
+        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
+    }
+
+    public class Texture : Object
+    {
+        public int width;
+        public int height;
+    }
+
+    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5, RGB24 = 3 }
+
+    public class Texture2D : Texture
+    {
+        private Color[] pixels;
+
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+            pixels = new Color[width * height];
+        }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
+
+        /// <summary>Copies from RenderTexture.active; the stand-in renders nothing, so the pixels are clear.</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            for (int i = 0; i < pixels.Length; i++) pixels[i] = Color.clear;
+        }
+
+        public void Apply() { }
+        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
+        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
+    }
+
+    public class RenderTexture : Texture
+    {
+        public static RenderTexture active;
+        public int depth;
+        /// <summary>Temporary textures handed out and not yet released.</summary>
+        internal static readonly List<RenderTexture> temporary = new List<RenderTexture>();
+
+        public RenderTexture(int width, int height, int depth)
+        {
+            this.width = width;
+            this.height = height;
+            this.depth = depth;
+        }
+
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
+        {
+            var rt = new RenderTexture(width, height, depthBuffer);
+            temporary.Add(rt);
+            return rt;
+        }
+
+        public static void ReleaseTemporary(RenderTexture temp) { temporary.Remove(temp); }
+        public void Release() { }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture;
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { texture = texture };
+        }
+    }
+
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+
+    public struct CharacterInfo
+    {
+        public int index;
+        public int size;
+        public FontStyle style;
+        public int advance;
+    }
+
+    /// <summary>A monospace stand-in: every character advances by a fixed share of the font size.</summary>
+    public class Font : Object
+    {
+        public float advanceRatio = 0.5f;
+
+        public Font() { }
+        public Font(string name) { this.name = name; }
+
+        public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
+
+        public bool GetCharacterInfo(char ch, out CharacterInfo info, int size, FontStyle style)
+        {
+            info = new CharacterInfo { index = ch, size = size, style = style, advance = Mathf.RoundToInt(size * advanceRatio) };
+            return true;
+        }
+    }
+
+    public class AudioClip : Object
+    {
+        public float length = 1f;
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, length = (float)lengthSamples / frequency };
+        }
+    }
+
+    /// <summary>Plays nothing; remembers what was played, at what volume and where.</summary>
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f;
+        public float pitch = 1f;
+        public bool loop;
+        public bool playOnAwake = true;
+        public Audio.AudioMixerGroup outputAudioMixerGroup;
+        private bool playing;
+        /// <summary>Every clip started on this source, in order.</summary>
+        public readonly List<AudioClip> played = new List<AudioClip>();
+        /// <summary>Clips started by PlayClipAtPoint, with their position and volume.</summary>
+        public static readonly List<ClipAtPoint> playedAtPoint = new List<ClipAtPoint>();
+
+        public struct ClipAtPoint
+        {
+            public AudioClip clip;
+            public Vector3 position;
+            public float volume;
+        }
+
+        public bool isPlaying { get { return playing && (loop || clip == null || playedAt + clip.length / Mathf.Max(Mathf.Abs(pitch), 0.01f) > Time.unscaledTime); } }
+        private float playedAt;
+
+        public void Play()
+        {
+            playing = true;
+            playedAt = Time.unscaledTime;
+            played.Add(clip);
+        }
+
+        public void Stop() { playing = false; }
+        public void Pause() { playing = false; }
+        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { played.Add(clip); }
+
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { PlayClipAtPoint(clip, position, 1f); }
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
+        {
+            playedAtPoint.Add(new ClipAtPoint { clip = clip, position = position, volume = volume });
+        }
+    }
+
+    public class AudioListener : Behaviour
+    {
+        public static float volume = 1f;
+    }
+
+    public class RuntimeAnimatorController : Object { }
+
+    /// <summary>Keeps its parameters and the triggers set; plays no animation.</summary>
+    public class Animator : Behaviour
+    {
+        public RuntimeAnimatorController runtimeAnimatorController;
+        private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        /// <summary>Every trigger set, in order.</summary>
+        public readonly List<string> triggers = new List<string>();
+
+        public void SetTrigger(string name)
+        {
+            parameters[name] = true;
+            triggers.Add(name);
+        }
+
+        public void ResetTrigger(string name) { parameters.Remove(name); }
+        public void SetBool(string name, bool value) { parameters[name] = value; }
+        public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
+        public void SetFloat(string name, float value) { parameters[name] = value; }
+        public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
+        public void SetInteger(string name, int value) { parameters[name] = value; }
+        public void Play(string stateName) { parameters["state:" + stateName] = true; }
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length = 1f;
+    }
+
+    /// <summary>Keeps which clip plays; the clip ends after its length.</summary>
+    public class Animation : Behaviour
+    {
+        public AnimationClip clip;
+        private float startedAt = float.NegativeInfinity;
+
+        public bool isPlaying { get { return Time.time < startedAt + (clip != null ? clip.length : 0f); } }
+
+        public bool Play()
+        {
+            startedAt = Time.time;
+            return true;
+        }
+    }
+
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode;
+        public Camera worldCamera;
+        public float scaleFactor = 1f;
+        public int sortingOrder;
+    }
+
+    public class CanvasRenderer : Component { }
+
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true;
+        public bool blocksRaycasts = true;
+        public bool ignoreParentGroups;
+    }
+
+    public class Light : Behaviour
+    {
+        public Color color = Color.white;
+        public float intensity = 1f;
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixerGroup : Object { }
+
+    /// <summary>Keeps the exposed parameters that were set.</summary>
+    public class AudioMixer : Object
+    {
+        private readonly Dictionary<string, float> exposed = new Dictionary<string, float>();
+
+        public bool SetFloat(string name, float value)
+        {
+            exposed[name] = value;
+            return true;
+        }
+
+        public bool GetFloat(string name, out float value) { return exposed.TryGetValue(name, out value); }
+        public bool ClearFloat(string name) { return exposed.Remove(name); }
+    }
+}
