@@ -7,5 +7,8 @@ public static class MainScene
 {
     public static void Build()
     {
+        // Built last: they find the level's objects built above.
+        SandboxOverlay.Build();
+        MainProps.Build();
     }
 }
