@@ -169,6 +169,8 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         private Color[] pixels;
+        /// <summary>The pixels as last uploaded by Apply, what a shader would sample.</summary>
+        internal Color[] appliedPixels;
 
         public Texture2D(int width, int height)
         {
@@ -185,7 +187,7 @@ namespace UnityEngine
             for (int i = 0; i < pixels.Length; i++) pixels[i] = Color.clear;
         }
 
-        public void Apply() { }
+        public void Apply() { appliedPixels = (Color[])pixels.Clone(); }
         public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
     }
@@ -212,7 +214,6 @@ namespace UnityEngine
         }
 
         public static void ReleaseTemporary(RenderTexture temp) { temporary.Remove(temp); }
-        public void Release() { }
     }
 
     public class Sprite : Object
@@ -235,21 +236,32 @@ namespace UnityEngine
         public int advance;
     }
 
-    /// <summary>A monospace stand-in: every character advances by a fixed share of the font size.</summary>
+    /// <summary>
+    /// A monospace stand-in: every character advances by a fixed share of the font size, once it has
+    /// been requested into the font texture for that size and style.
+    /// </summary>
     public class Font : Object
     {
         public float advanceRatio = 0.5f;
+        private readonly HashSet<string> glyphs = new HashSet<string>();
 
         public Font() { }
         public Font(string name) { this.name = name; }
 
-        public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
+        public void RequestCharactersInTexture(string characters, int size, FontStyle style)
+        {
+            foreach (char ch in characters) glyphs.Add(GlyphKey(ch, size, style));
+        }
 
         public bool GetCharacterInfo(char ch, out CharacterInfo info, int size, FontStyle style)
         {
+            info = new CharacterInfo();
+            if (!glyphs.Contains(GlyphKey(ch, size, style))) return false;
             info = new CharacterInfo { index = ch, size = size, style = style, advance = Mathf.RoundToInt(size * advanceRatio) };
             return true;
         }
+
+        private static string GlyphKey(char ch, int size, FontStyle style) { return ch + "/" + size + "/" + style; }
     }
 
     public class AudioClip : Object
@@ -295,7 +307,6 @@ namespace UnityEngine
         }
 
         public void Stop() { playing = false; }
-        public void Pause() { playing = false; }
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale) { played.Add(clip); }
 

@@ -138,9 +138,6 @@ namespace UnityEngine
         public static void LogError(object message) { Host.log("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Host.log("Exception: " + exception); }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
     public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
@@ -159,43 +156,27 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 
-        /// <summary>The OS culture's language: English for "en", German for "de", and so on.</summary>
+        /// <summary>The OS culture's language; the invariant culture counts as English.</summary>
         public static SystemLanguage systemLanguage
         {
             get
             {
-                string culture = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
-                foreach (SystemLanguage lang in Enum.GetValues(typeof(SystemLanguage)))
+                switch (CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
                 {
-                    try
-                    {
-                        if (new CultureInfo(LanguageCode(lang)).TwoLetterISOLanguageName == culture) return lang;
-                    }
-                    catch (CultureNotFoundException)
-                    {
-                    }
+                    case "en": case "iv": return SystemLanguage.English;
+                    case "de": return SystemLanguage.German;
+                    case "fr": return SystemLanguage.French;
+                    case "es": return SystemLanguage.Spanish;
+                    case "it": return SystemLanguage.Italian;
+                    case "nl": return SystemLanguage.Dutch;
+                    case "pt": return SystemLanguage.Portuguese;
+                    case "ru": return SystemLanguage.Russian;
+                    case "ja": return SystemLanguage.Japanese;
+                    case "zh": return SystemLanguage.Chinese;
+                    case "pl": return SystemLanguage.Polish;
+                    case "sv": return SystemLanguage.Swedish;
+                    default: return SystemLanguage.Unknown;
                 }
-                return culture == "iv" ? SystemLanguage.English : SystemLanguage.Unknown;
-            }
-        }
-
-        private static string LanguageCode(SystemLanguage lang)
-        {
-            switch (lang)
-            {
-                case SystemLanguage.English: return "en";
-                case SystemLanguage.German: return "de";
-                case SystemLanguage.French: return "fr";
-                case SystemLanguage.Spanish: return "es";
-                case SystemLanguage.Italian: return "it";
-                case SystemLanguage.Dutch: return "nl";
-                case SystemLanguage.Portuguese: return "pt";
-                case SystemLanguage.Russian: return "ru";
-                case SystemLanguage.Japanese: return "ja";
-                case SystemLanguage.Chinese: return "zh";
-                case SystemLanguage.Polish: return "pl";
-                case SystemLanguage.Swedish: return "sv";
-                default: return "xx-unknown";
             }
         }
 

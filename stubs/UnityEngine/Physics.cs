@@ -195,18 +195,6 @@ namespace UnityEngine
             return IsSphere(out c, out r) ? (p - c).magnitude < r : bounds.Contains(p);
         }
 
-        internal bool Overlaps(Collider other)
-        {
-            Vector3 c1, c2;
-            float r1, r2;
-            bool s1 = IsSphere(out c1, out r1);
-            bool s2 = other.IsSphere(out c2, out r2);
-            if (s1 && s2) return (c1 - c2).magnitude <= r1 + r2;
-            if (s1) return (other.bounds.ClosestPoint(c1) - c1).magnitude <= r1;
-            if (s2) return (bounds.ClosestPoint(c2) - c2).magnitude <= r2;
-            return bounds.Intersects(other.bounds);
-        }
-
         /// <summary>Distance along the ray to the collider, or -1; a ray that starts inside does not hit.</summary>
         internal float RayDistance(Vector3 origin, Vector3 dir)
         {
@@ -420,19 +408,36 @@ namespace UnityEngine
             }
 
             List<Collider> colliders = LiveColliders();
+            int n = colliders.Count;
+            var boxes = new Bounds[n];
+            var spheres = new bool[n];
+            var centers = new Vector3[n];
+            var radii = new float[n];
+            var bodies = new Rigidbody[n];
             var now = new Dictionary<long, bool>();
             var byId = new Dictionary<int, Collider>();
-            foreach (Collider c in colliders) byId[c.GetInstanceID()] = c;
-            for (int i = 0; i < colliders.Count; i++)
+            for (int i = 0; i < n; i++)
             {
-                for (int j = i + 1; j < colliders.Count; j++)
+                Collider c = colliders[i];
+                byId[c.GetInstanceID()] = c;
+                boxes[i] = c.bounds;
+                spheres[i] = c.IsSphere(out centers[i], out radii[i]);
+                bodies[i] = c.attachedRigidbody;
+            }
+            for (int i = 0; i < n; i++)
+            {
+                for (int j = i + 1; j < n; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
                     if (a.gameObject == b.gameObject) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if (!trigger && ((ra == null && rb == null) || ra == rb)) continue;
-                    if (!a.Overlaps(b)) continue;
+                    if (!trigger && ((bodies[i] == null && bodies[j] == null) || bodies[i] == bodies[j])) continue;
+                    bool overlap;
+                    if (spheres[i] && spheres[j]) overlap = (centers[i] - centers[j]).magnitude <= radii[i] + radii[j];
+                    else if (spheres[i]) overlap = (boxes[j].ClosestPoint(centers[i]) - centers[i]).magnitude <= radii[i];
+                    else if (spheres[j]) overlap = (boxes[i].ClosestPoint(centers[j]) - centers[j]).magnitude <= radii[j];
+                    else overlap = boxes[i].Intersects(boxes[j]);
+                    if (!overlap) continue;
                     long key = Key(a, b);
                     now[key] = trigger;
                     if (!touching.ContainsKey(key)) Notify(a, b, trigger, true);
@@ -486,7 +491,5 @@ namespace UnityEngine
             Rigidbody rb = receiver.attachedRigidbody;
             if (rb != null && rb.gameObject != receiver.gameObject) Host.SendTo(rb.gameObject, message, arg);
         }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
     }
 }
