@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The Main scene's sandbox panel with its SandboxController.
@@ -7,5 +10,58 @@ public static class SandboxOverlay
 {
     public static void Build()
     {
+        var gc = Object.FindObjectOfType<GameController>();
+        var cc = Object.FindObjectOfType<ConfigController>();
+        var hud = Object.FindObjectOfType<ShrinkingHud>();
+
+        // Sits beside the pause overlay; GameController.Awake hides it and Escape opens it in sandbox mode.
+        Transform parent = gc.pauseOverlay ? gc.pauseOverlay.transform.parent : null;
+        GameObject overlay = Kit.Obj("SandboxOverlay", parent, typeof(RectTransform), typeof(SandboxController));
+        Transform t = overlay.transform;
+        gc.sandboxOverlay = overlay;
+
+        var sc = overlay.GetComponent<SandboxController>();
+        sc.config = Assets.config;
+        // Its own listeners are added by SandboxController.Start, so the sliders stay unwired here.
+        sc.scaleSlider = Kit.Slider("SandboxProgress", t, 0f, 1f, 0f, false, null);
+        sc.maxHeightSlider = Kit.Slider("SandboxMaxHeight", t, 20f, 230f, 180f, true, null);
+        // Centimetres; Start turns the range into square roots.
+        sc.minHeightSlider = Kit.Slider("SandboxMinHeight", t, 1f, 100f, 12f, false, null);
+        sc.shrinkSpeedSlider = Kit.Slider("SandboxSpeed", t, 0f, 10f, 1f, false, null);
+        sc.scaleSliderLabel = Label(sc.scaleSlider);
+        sc.maxHeightSliderLabel = Label(sc.maxHeightSlider);
+        sc.minHeightSliderLabel = Label(sc.minHeightSlider);
+        sc.shrinkSpeedSliderLabel = Label(sc.shrinkSpeedSlider);
+
+        var units = Kit.Obj("SandboxUnits", t, typeof(ToggleGroup)).GetComponent<ToggleGroup>();
+        sc.metricToggle = Kit.Toggle("SandboxMetric", units.transform, "Metric", true, null);
+        // Turning metric on turns imperial off through the group, which reaches UseImperialUnits(false).
+        sc.imperialToggle = Kit.Toggle("SandboxImperial", units.transform, "Imperial", false, cc.UseImperialUnits);
+        sc.metricToggle.group = units;
+        sc.imperialToggle.group = units;
+
+        sc.bgmVolumeSlider = Kit.Slider("SandboxMusicVolume", t, -80f, 0f, 0f, false, null);
+        sc.sfxVolumeSlider = Kit.Slider("SandboxSfxVolume", t, -80f, 0f, 0f, false, null);
+        sc.mouseSensitivitySlider = Kit.Slider("SandboxMouseSensitivity", t, 0.1f, 10f, 2f, false, null);
+
+        sc.warningMarker = hud.warningMarker.GetComponent<RawImage>();
+        sc.sandboxWarningMarkerColor = new Color(0.2f, 0.6f, 1f, 0.5f);
+
+        sc.curveSprites = Assets.curveSprites;
+        sc.curveImage = Kit.Image("SandboxCurveImage", t);
+        sc.curveDropdown = Kit.Dropdown("SandboxCurve", t, null);
+        var curveNames = new List<string>();
+        foreach (Sprite s in Assets.curveSprites) curveNames.Add(s.name);
+        sc.curveDropdown.AddOptions(curveNames);
+        sc.modeDropdown = Kit.Dropdown("SandboxMode", t, null);
+        sc.modeDropdown.AddOptions(new List<string> { "Normal", "Reverse", "Loop" });
+
+        Kit.Button("SandboxContinue", t, "Continue", gc.TogglePauseOverlay);
+        Kit.Button("SandboxMenu", t, "Menu", gc.ReturnToMenue);
+    }
+
+    private static TextMeshProUGUI Label(Slider slider)
+    {
+        return slider.GetComponentInChildren<TextMeshProUGUI>();
     }
 }

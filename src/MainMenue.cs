@@ -562,7 +562,7 @@ public class MainMenue : MonoBehaviour
                 name = "Standard";
                 break;
         }
-        curveButton.GetComponentInChildren<TextMeshProUGUI>().text = name;
+        curveButton.GetComponentInChildren<TextMeshProUGUI>(true).text = name;
         customDifficulty.shrinkingCurve = curveIndex;
     }
 

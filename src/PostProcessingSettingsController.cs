@@ -85,9 +85,8 @@ public class PostProcessingSettingsController : MonoBehaviour
     }
 
     public void ApplySettings(PostProcessingSettings preset) {
-        // Stores the preset object itself, not a copy, so later control changes also modify that
-        // preset.
-        config.postProcessingSettings = preset;
+        // Stores a copy, so later control changes leave the preset itself untouched.
+        config.postProcessingSettings = JsonUtility.FromJson<PostProcessingSettings>(JsonUtility.ToJson(preset));
 
         // These controls are used without null checks, unlike in Awake.
         antialiasingDropdown.value = preset.antialiasing;

@@ -53,8 +53,11 @@ public abstract class GameTest : IDisposable
 
     public void Dispose()
     {
+        string thrown = string.Join("\n", Host.exceptions);
         Host.Reset();
         Commands.output = Console.Out;
         Host.log = Console.WriteLine;
+        // The player logs what the game throws and goes on; a test must not pass over it.
+        Assert.True(thrown.Length == 0, "The game threw: " + thrown);
     }
 }

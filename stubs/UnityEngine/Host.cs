@@ -23,6 +23,8 @@ namespace UnityEngine
         private static float fixedAccumulator;
 
         public static bool quitRequested;
+        /// <summary>Exceptions thrown by the game's messages and coroutines; the player logs them and goes on.</summary>
+        public static readonly List<Exception> exceptions = new List<Exception>();
         public static int activeSceneIndex = -1;
         /// <summary>Where Debug and Application.OpenURL print; the console unless a caller replaces it.</summary>
         public static Action<string> log = Console.WriteLine;
@@ -50,6 +52,7 @@ namespace UnityEngine
             activeSceneIndex = -1;
             fixedAccumulator = 0f;
             quitRequested = false;
+            exceptions.Clear();
             Time.ResetClock();
             Input.ResetAll();
             Cursor.visible = true;
@@ -249,9 +252,15 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                Report(e.InnerException);
                 return null;
             }
+        }
+
+        private static void Report(Exception e)
+        {
+            exceptions.Add(e);
+            Debug.LogException(e);
         }
 
         internal static bool HasMessage(Type type, string message, int argCount)
@@ -388,7 +397,18 @@ namespace UnityEngine
             while (!co.done)
             {
                 IEnumerator top = co.stack.Peek();
-                if (!top.MoveNext())
+                bool more;
+                try
+                {
+                    more = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    co.done = true;
+                    Report(e);
+                    return;
+                }
+                if (!more)
                 {
                     co.stack.Pop();
                     if (co.stack.Count == 0) { co.done = true; return; }
