@@ -10,8 +10,6 @@ using UnityStandardAssets.Characters.FirstPerson;
 /// </summary>
 public static class TutorialScene
 {
-    private static DialogActor professor;
-
     public static void Build()
     {
         GameConfig config = Assets.config;
@@ -20,7 +18,7 @@ public static class TutorialScene
         fpc.GetComponent<Shrinking>().shrinkRate = 0f;
         HudController hud = MainParts.Hud();
         DialogController dialogs = MainParts.Dialogs();
-        professor = Kit.Asset<DialogActor>("Professor");
+        DialogActor professor = Kit.Asset<DialogActor>("Professor");
         professor.actorName = "Professor";
         professor.textColor = new Color(0.2f, 0.8f, 1f);
         professor.voice = Kit.Clip("ProfessorVoice");
@@ -35,13 +33,14 @@ public static class TutorialScene
         GameObject first = Object.Instantiate(flask, new Vector3(-1.5f, 0.5f, -0.5f), Quaternion.identity);
         first.name = "Water Sample";
 
-        // The lab: each machine takes one fixed recipe; the faucet just runs (no input, no output).
+        // The lab: each machine takes one fixed recipe. The faucet runs at once with no input or
+        // output: a timed run would finish during the destillator's and end that step early.
         Transform canvas = Kit.Obj("TutorialCanvas", null, typeof(Canvas)).transform;
         KeypadUI keypadUI = MainParts.KeypadUI(canvas);
-        Processor destillator = Station("Destillator", new Vector3(-1.5f, 0.5f, 1f), substances, 1, null, new Recipe(Inputs(sample), 3f, distilled), null);
-        Processor faucet = Station("Faucet", new Vector3(-3f, 0.5f, 1f), substances, 0, null, new Recipe(Inputs(), 0f, new List<IngredientConfig>()), null);
-        Processor bioreactor = Station("Bioreactor", new Vector3(0f, 0.5f, 1f), substances, 1, "7283", new Recipe(Inputs(distilled), 3f, "7283", culture), keypadUI);
-        Processor microwave = Station("Microwave", new Vector3(1.5f, 0.5f, 1f), substances, 1, null, new Recipe(Inputs(culture), 2f, draconium), null);
+        Processor destillator = Station("Destillator", new Vector3(-1.5f, 0.5f, 1f), substances, 1, 0, new Recipe(Inputs(sample), 3f, distilled), null);
+        Processor faucet = Station("Faucet", new Vector3(-3f, 0.5f, 1f), substances, 0, 0, new Recipe(Inputs(), 0f, new List<IngredientConfig>()), null);
+        Processor bioreactor = Station("Bioreactor", new Vector3(0f, 0.5f, 1f), substances, 1, 4, new Recipe(Inputs(distilled), 3f, "7283", culture), keypadUI);
+        Processor microwave = Station("Microwave", new Vector3(1.5f, 0.5f, 1f), substances, 1, 0, new Recipe(Inputs(culture), 2f, draconium), null);
         Processor[] processors = { destillator, faucet, bioreactor, microwave };
 
         GameController gc = MainParts.GameController(config, fpc, hud, processors);
@@ -66,22 +65,24 @@ public static class TutorialScene
         clipboard.GetComponentInChildren<Text>().text = "Bioreactor code: 7283";
         tutorial.hintClipboard = clipboard;
 
-        tutorial.dialogs = new[]
+        string[] lines =
         {
-            Dialog("Tutorial0", "Welcome to the lab! Pick up the <b>water sample</b> on the table (hold the right mouse button)."),
-            Dialog("Tutorial1", "Good. Put it into the <b>destillator</b>."),
-            Dialog("Tutorial2", "The destillator needs cooling water: turn on the <b>faucet</b>."),
-            Dialog("Tutorial3", "Now start the destillator."),
-            Dialog("Tutorial4", "It is running. Wait until it is done."),
-            Dialog("Tutorial5", "Done! Take the distilled water to the <b>bioreactor</b>."),
-            Dialog("Tutorial6", "The bioreactor needs a code: enter <b>7283</b> on its keypad."),
-            Dialog("Tutorial7", "The culture is growing. Wait for it."),
-            Dialog("Tutorial8", "Heat the culture in the <b>microwave</b>."),
-            Dialog("Tutorial9", "Almost there, wait for the microwave."),
-            Dialog("Tutorial10", "Draconium! You are ready for the real lab."),
-            Dialog("Tutorial11", "The clipboard lists the recipes and codes.")
+            "Welcome to the lab! Pick up the <b>water sample</b> on the table (hold the right mouse button).",
+            "Good. Put it into the <b>destillator</b>.",
+            "The destillator needs cooling water: turn on the <b>faucet</b>.",
+            "Now start the destillator.",
+            "It is running. Wait until it is done.",
+            "Done! Take the distilled water to the <b>bioreactor</b>.",
+            "The bioreactor needs a code: enter <b>7283</b> on its keypad.",
+            "The culture is growing. Wait for it.",
+            "Heat the culture in the <b>microwave</b>.",
+            "Almost there, wait for the microwave.",
+            "Draconium! You are ready for the real lab.",
+            "The clipboard lists the recipes and codes."
         };
-        tutorial.wrongCodeDialog = Dialog("WrongCode", "That code is wrong. Try again: 7283.");
+        tutorial.dialogs = new Dialog[lines.Length];
+        for (int i = 0; i < lines.Length; i++) tutorial.dialogs[i] = Dialog("Tutorial" + i, professor, lines[i]);
+        tutorial.wrongCodeDialog = Dialog("WrongCode", professor, "That code is wrong. Try again: 7283.");
 
         // What the inspector wires to the controller.
         first.GetComponent<Interactable>().onPickUp.AddListener((i, x) => tutorial.PickUpFirstIngridient());
@@ -101,9 +102,8 @@ public static class TutorialScene
         Kit.Button("SkipTutorial", canvas, "Skip Tutorial", tutorial.StartMainGame);
     }
 
-    private static Processor Station(string name, Vector3 position, GameObject[] substances, int minFill, string code, Recipe recipe, KeypadUI keypadUI)
+    private static Processor Station(string name, Vector3 position, GameObject[] substances, int minFill, int codeLength, Recipe recipe, KeypadUI keypadUI)
     {
-        int codeLength = code != null ? code.Length : 0;
         Processor p = MainParts.Processor(name, position, substances, minFill, 1, 5f, codeLength, codeLength, keypadUI);
         p.recipes = new List<Recipe> { recipe };
         p.allowNonRecipeIngredients = false;
@@ -131,10 +131,10 @@ public static class TutorialScene
         return Kit.Obj(name, null, target.position + Vector3.up, typeof(MeshRenderer));
     }
 
-    private static Dialog Dialog(string name, string text)
+    private static Dialog Dialog(string name, DialogActor actor, string text)
     {
         Dialog d = Kit.Asset<Dialog>(name);
-        d.lines = new[] { new DialogLine { actor = professor, text = text } };
+        d.lines = new[] { new DialogLine { actor = actor, text = text } };
         return d;
     }
 }

@@ -10,18 +10,48 @@ public class MainSceneTests : GameTest
 {
     private ScienceController science;
 
+    /// <summary>The start command, a difficulty as the settings would pick it, then Play with the tutorial off.</summary>
     private void Play(int difficulty)
     {
-        Host.Reset();
-        Host.SetPersistentDataPath(dataPath);
-        Assets.Create();
-        Host.RegisterScene("Title", TitleScene.Build);
-        Host.RegisterScene("Tutorial", TutorialScene.Build);
-        Host.RegisterScene("Main", MainScene.Build);
+        Start();
         Assets.config.difficulty = difficulty;
-        Host.LoadSceneNow(2);
-        Run("wait 2");
+        Run("set Tutorial off", "click Play", "wait 2");
         science = Object.FindObjectOfType<ScienceController>();
+    }
+
+    private int spawned;
+
+    /// <summary>
+    /// A substance of that config in front of a machine, named for the commands: it stands in for
+    /// one found in the lab and carried over.
+    /// </summary>
+    private string Spawn(IngredientConfig config, string machine)
+    {
+        Vector3 at = GameObject.Find(machine).transform.position + new Vector3(-0.4f + 0.2f * (spawned % 5), 0f, -1.2f);
+        GameObject go = Object.Instantiate(science.substancePrefabs[0], at, Quaternion.identity);
+        go.GetComponent<Ingredient>().SetConfig(config);
+        go.name = "Item" + spawned++;
+        return go.name;
+    }
+
+    /// <summary>Picks the item up, walks to the machine and uses it.</summary>
+    private void PutIn(string item, string machine)
+    {
+        Run("goto " + item, "wait 0.1", "hold Mouse1", "goto " + machine, "wait 0.1", "key Mouse0", "release Mouse1");
+    }
+
+    /// <summary>Starts the machine: through its keypad when it takes a code, else by using it.</summary>
+    private void Activate(Processor p, string code)
+    {
+        if (p.maxCodeLength <= 0)
+        {
+            Run("goto " + p.name, "wait 0.1", "key Mouse0");
+            return;
+        }
+        Run("goto " + p.name + "Keypad", "wait 0.1", "key Mouse0");
+        foreach (char digit in code) Run("click Key" + digit);
+        Assert.Equal(code, Find<UnityEngine.UI.Text>("KeypadDisplay").text);
+        Run("click KeyConfirm");
     }
 
     private static List<Recipe> Recipes()
@@ -123,8 +153,7 @@ public class MainSceneTests : GameTest
         string name = sample.GetConfig().ingredientName;
 
         // Looking at it focuses it: label, right action "Hold" with its mouse icon.
-        Run("goto Sample");
-        System.Console.WriteLine("DBG " + GameObject.Find("Player").transform.position + " cam " + interactor.transform.position + " fwd " + interactor.transform.forward + " sample " + sample.transform.position + " ray " + Physics.Raycast(interactor.transform.position, interactor.transform.forward, out RaycastHit h, 5f, 1) + " " + h.collider?.name + " wid " + GameObject.Find("FocusWidget"));
+        Run("goto Sample", "wait 0.1");
         Assert.Contains("FocusText: " + name, Screen());
         Assert.Equal("Hold", Find<UnityEngine.UI.Text>("ActionRight").text);
         Assert.Equal(string.Empty, Find<UnityEngine.UI.Text>("ActionLeft").text);
@@ -151,12 +180,56 @@ public class MainSceneTests : GameTest
         Run("release Mouse1");
         Assert.Null(interactor.GetCarrying());
         Assert.Null(GameObject.Find("CarryText"));
-        Run("goto Sample", "hold Mouse1", "release Mouse1");
+        Run("goto Sample", "wait 0.1", "hold Mouse1", "release Mouse1");
         Assert.Contains("IngredientsCounterNumber: 1/", Screen());
         GameObject.Find("Note(Clone)").name = "Hint";
-        Run("goto Hint", "hold Mouse1");
+        Run("goto Hint", "wait 0.1", "hold Mouse1");
         Assert.Equal("Note", interactor.GetCarrying().description);
         Assert.Contains("RecipesCounterNumber: 1/" + science.GetStartRecipesCount(), Screen());
+        Run("wait 1.2");
         Assert.Null(GameObject.Find("IngredientsCounter"));
+    }
+
+    [Fact]
+    public void ProcessorsTakeInputsCodesRunTimersAndSpawnOutputs()
+    {
+        Play(0);
+        List<Recipe> recipes = Recipes();
+        var outputs = recipes.Select(r => r.output[0]).ToList();
+        Recipe recipe = recipes.First(r => !r.input.Intersect(outputs).Any());
+        Processor p = recipe.assignedProcessor;
+
+        // Each ingredient put in shows as fluid and in the machine's list.
+        foreach (IngredientConfig input in recipe.input) PutIn(Spawn(input, p.name), p.name);
+        MeshRenderer fluid = p.GetComponent<ProcessorDisplay>().fluidMeshes[0];
+        Assert.True(fluid.gameObject.activeSelf);
+        Assert.Equal(recipe.input[0].color, fluid.material.color);
+        Assert.Equal(string.Join("\n", recipe.input.Select(i => i.ingredientName)), Find<TMPro.TextMeshProUGUI>(p.name + "Ingredients").text);
+
+        // The right code starts the recipe's timer; its output comes out when it ends.
+        Activate(p, recipe.code);
+        Run("wait 0.5");
+        Assert.InRange(Find<UnityEngine.UI.Image>(p.name + "TimerFill").fillAmount, 0.01f, 0.99f);
+        Run("wait " + recipe.timer);
+        Assert.Null(GameObject.Find(p.name + "TimerBar"));
+        Assert.Contains(Loose(), i => i.GetConfig() == recipe.output[0]);
+
+        // Inputs that match no recipe give one random substance after half the standard time.
+        Processor destillator = Find<Processor>("Destillator");
+        PutIn(Spawn(science.solutions[0], "Destillator"), "Destillator");
+        Activate(destillator, string.Empty);
+        Run("wait " + (destillator.standardTime / 2f - 0.2f));
+        Assert.DoesNotContain(Loose(), i => i.GetConfig().IsRandom());
+        Run("wait 0.3");
+        Assert.Single(Loose(), i => i.GetConfig().ingredientName == "??????");
+
+        // "Take" gets the last ingredient back out.
+        IngredientConfig back = science.distributables[0];
+        PutIn(Spawn(back, "Destillator"), "Destillator");
+        Run("goto Destillator", "wait 0.1");
+        Assert.Equal("Take " + back.ingredientName + " (Hold)", Find<UnityEngine.UI.Text>("ActionRight").text);
+        Run("hold Mouse1");
+        Assert.Equal(back, Object.FindObjectOfType<Interactor>().GetCarrying().GetComponent<Ingredient>().GetConfig());
+        Assert.Equal(string.Empty, Find<TMPro.TextMeshProUGUI>("DestillatorIngredients").text);
     }
 }

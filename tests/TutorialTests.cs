@@ -58,7 +58,7 @@ public class TutorialTests : GameTest
         Expect("Tutorial9", "Microwave", "Faucet Bioreactor");
         Run("wait 2.2");
         Expect("Tutorial10", string.Empty, "Faucet Bioreactor");
-        Run("wait 4.5");
+        Run("wait 5.5");
         float alpha = Find<CanvasGroup>("Fade").alpha;
         Assert.True(alpha > 0f && alpha < 1f, "fading: " + alpha);
         Assert.Equal("Tutorial", SceneManager.GetActiveScene().name);
