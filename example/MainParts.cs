@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
@@ -50,7 +51,7 @@ public static class MainParts
 
         hud.display = (RectTransform)Kit.Panel("SizeDisplay", hud.root).transform;
         hud.displayText = Kit.Text("SizeText", hud.display, string.Empty);
-        hud.warningMarker = (RectTransform)Kit.Image("EndSizeMarker", hud.root).transform;
+        hud.warningMarker = (RectTransform)Kit.Obj("EndSizeMarker", hud.root, typeof(RawImage)).transform;
         return hud;
     }
 
@@ -95,7 +96,7 @@ public static class MainParts
         var dialogs = canvas.GetComponent<DialogController>();
         dialogs.dialogBox = Kit.Image("DialogBox", canvas.transform).gameObject;
         dialogs.textElement = Kit.Text("DialogText", dialogs.dialogBox.transform, string.Empty);
-        dialogs.textElement.rectTransform.sizeDelta = new Vector2(600f, 120f);
+        dialogs.textElement.rectTransform.sizeDelta = new Vector2(400f, 120f);
         dialogs.avatarAnimator = Kit.Obj("Avatar", dialogs.dialogBox.transform, typeof(Image), typeof(Animator)).GetComponent<Animator>();
         Kit.Button("DialogSkip", dialogs.dialogBox.transform, "Skip", dialogs.Skip);
         return dialogs;
@@ -269,6 +270,7 @@ public static class MainParts
         stats.config = config;
         stats.difficulties = config.difficulties;
         stats.difficultyDropdown = Kit.Dropdown("EndStatisticsDifficulty", t, null);
+        Kit.Dropdown("EndStatisticsData", t, stats.OnDataSelectionChanged).AddOptions(new List<string> { "Tallest", "Smallest", "Fastest", "History" });
         stats.noDataLabel = Kit.Text("EndStatisticsNoData", t, "No data").gameObject;
 
         stats.scrollView = Kit.Obj("EndStatisticsList", t, typeof(ScrollRect)).GetComponent<ScrollRect>();

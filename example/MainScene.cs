@@ -42,7 +42,7 @@ public static class MainScene
         Processor[] processors = { destillator, mixer, heater };
         var reverter = reverterProcessor.gameObject.AddComponent<Reverter>();
         reverter.processorList = processors;
-        SolutionProcessor solProc = SolutionProcessor(new Vector3(-5f, 0.5f, 0f), solutions.Length);
+        SolutionProcessor solProc = SolutionProcessor(new Vector3(-5f, 0.5f, 0f), solutions);
 
         // Science: recipes, start ingredients and hints, spawned at the children named IngredientSpawns and HintSpawns.
         GameObject scienceGo = Kit.Obj("ScienceController", null, typeof(ScienceController));
@@ -102,13 +102,14 @@ public static class MainScene
         return ic;
     }
 
-    private static SolutionProcessor SolutionProcessor(Vector3 position, int slots)
+    private static SolutionProcessor SolutionProcessor(Vector3 position, IngredientConfig[] solutions)
     {
         GameObject go = Kit.Obj("SolutionProcessor", null, position, typeof(BoxCollider), typeof(AudioSource), typeof(Interactable), typeof(SolutionProcessor));
         go.GetComponent<Interactable>().description = "Solution Processor";
         var sp = go.GetComponent<SolutionProcessor>();
-        sp.fluidMeshes = new MeshRenderer[slots];
-        for (int i = 0; i < slots; i++) sp.fluidMeshes[i] = Kit.Obj("SolutionFluid" + i, go.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+        sp.solutions = solutions;
+        sp.fluidMeshes = new MeshRenderer[solutions.Length];
+        for (int i = 0; i < solutions.Length; i++) sp.fluidMeshes[i] = Kit.Obj("SolutionFluid" + i, go.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
         sp.solutionMesh = Kit.Obj("SolutionDone", go.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
         return sp;
     }

@@ -40,9 +40,13 @@ public static class SandboxOverlay
         sc.metricToggle.group = units;
         sc.imperialToggle.group = units;
 
+        // Start sets these from the config and joins them to ConfigController.
         sc.bgmVolumeSlider = Kit.Slider("SandboxMusicVolume", t, -80f, 0f, 0f, false, null);
         sc.sfxVolumeSlider = Kit.Slider("SandboxSfxVolume", t, -80f, 0f, 0f, false, null);
         sc.mouseSensitivitySlider = Kit.Slider("SandboxMouseSensitivity", t, 0.1f, 10f, 2f, false, null);
+        Label(sc.bgmVolumeSlider).text = "Music Volume";
+        Label(sc.sfxVolumeSlider).text = "Sound Volume";
+        Label(sc.mouseSensitivitySlider).text = "Mouse Sensitivity";
 
         sc.warningMarker = hud.warningMarker.GetComponent<RawImage>();
         sc.sandboxWarningMarkerColor = new Color(0.2f, 0.6f, 1f, 0.5f);

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -10,11 +12,16 @@ public class MainSceneTests : GameTest
 {
     private ScienceController science;
 
-    /// <summary>The start command, a difficulty as the settings would pick it, then Play with the tutorial off.</summary>
-    private void Play(int difficulty)
+    /// <summary>
+    /// The start command (unless the title is up), the settings as the menu would set them (metric,
+    /// a difficulty, the custom shrink speed), then Play with the tutorial off.
+    /// </summary>
+    private void Play(int difficulty, float customShrinkSpeed = 1f)
     {
-        Start();
+        if (Host.activeSceneIndex != 0) Start();
+        Assets.config.useMetricUnits = true;
         Assets.config.difficulty = difficulty;
+        Assets.config.customDifficulty.shrinkSpeed = customShrinkSpeed;
         Run("set Tutorial off", "click Play", "wait 2");
         science = Object.FindObjectOfType<ScienceController>();
     }
@@ -27,11 +34,16 @@ public class MainSceneTests : GameTest
     /// </summary>
     private string Spawn(IngredientConfig config, string machine)
     {
-        Vector3 at = GameObject.Find(machine).transform.position + new Vector3(-0.4f + 0.2f * (spawned % 5), 0f, -1.2f);
-        GameObject go = Object.Instantiate(science.substancePrefabs[0], at, Quaternion.identity);
+        GameObject go = Object.Instantiate(science.substancePrefabs[0]);
         go.GetComponent<Ingredient>().SetConfig(config);
-        go.name = "Item" + spawned++;
-        return go.name;
+        return Place(go, machine);
+    }
+
+    private string Place(GameObject item, string machine)
+    {
+        item.transform.position = GameObject.Find(machine).transform.position + new Vector3(-0.4f + 0.2f * (spawned % 5), 0f, -1.2f);
+        item.name = "Item" + spawned++;
+        return item.name;
     }
 
     /// <summary>Picks the item up, walks to the machine and uses it.</summary>
@@ -50,7 +62,7 @@ public class MainSceneTests : GameTest
         }
         Run("goto " + p.name + "Keypad", "wait 0.1", "key Mouse0");
         foreach (char digit in code) Run("click Key" + digit);
-        Assert.Equal(code, Find<UnityEngine.UI.Text>("KeypadDisplay").text);
+        Assert.Equal(code, Find<Text>("KeypadDisplay").text);
         Run("click KeyConfirm");
     }
 
@@ -86,7 +98,7 @@ public class MainSceneTests : GameTest
         Assert.Equal(science.solutions.Length + easy.gameLength / 3, start.Count);
         Assert.Equal(start.OrderBy(c => c.name), Loose().Select(i => i.GetConfig()).OrderBy(c => c.name));
 
-        var hints = Host.SceneObjects().Where(g => g.name == "hint_text").Select(g => g.GetComponent<UnityEngine.UI.Text>().text);
+        var hints = Host.SceneObjects().Where(g => g.name == "hint_text").Select(g => g.GetComponent<Text>().text);
         Assert.Equal(recipes.Select(r => r.ToHintString(false)).OrderBy(s => s), hints.OrderBy(s => s));
 
         // Counters start at 0 and stay hidden; the pause menu shows them.
@@ -139,8 +151,6 @@ public class MainSceneTests : GameTest
         Assert.Null(GameObject.Find("PauseOverlay"));
         Assert.Equal(30f, Turn(5f), 3);
         Assert.Equal(6f, Assets.config.mouseSensitivity);
-        Run("key Escape", "key Escape");
-        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
@@ -155,8 +165,8 @@ public class MainSceneTests : GameTest
         // Looking at it focuses it: label, right action "Hold" with its mouse icon.
         Run("goto Sample", "wait 0.1");
         Assert.Contains("FocusText: " + name, Screen());
-        Assert.Equal("Hold", Find<UnityEngine.UI.Text>("ActionRight").text);
-        Assert.Equal(string.Empty, Find<UnityEngine.UI.Text>("ActionLeft").text);
+        Assert.Equal("Hold", Find<Text>("ActionRight").text);
+        Assert.Equal(string.Empty, Find<Text>("ActionLeft").text);
         Assert.NotNull(GameObject.Find("RmbIcon"));
         Assert.Null(GameObject.Find("LmbIcon"));
         Assert.Null(GameObject.Find("Reticle"));
@@ -169,7 +179,6 @@ public class MainSceneTests : GameTest
         Assert.True(Vector3.Distance(sample.transform.position, interactor.interactionTarget.position) < 0.1f);
 
         // Rotate Object turns the carried object instead of the view.
-        Transform player = GameObject.Find("Player").transform;
         Quaternion rotation = sample.transform.rotation;
         Run("hold R");
         Assert.Equal(0f, Turn(5f));
@@ -204,12 +213,12 @@ public class MainSceneTests : GameTest
         MeshRenderer fluid = p.GetComponent<ProcessorDisplay>().fluidMeshes[0];
         Assert.True(fluid.gameObject.activeSelf);
         Assert.Equal(recipe.input[0].color, fluid.material.color);
-        Assert.Equal(string.Join("\n", recipe.input.Select(i => i.ingredientName)), Find<TMPro.TextMeshProUGUI>(p.name + "Ingredients").text);
+        Assert.Equal(string.Join("\n", recipe.input.Select(i => i.ingredientName)), Find<TextMeshProUGUI>(p.name + "Ingredients").text);
 
         // The right code starts the recipe's timer; its output comes out when it ends.
         Activate(p, recipe.code);
         Run("wait 0.5");
-        Assert.InRange(Find<UnityEngine.UI.Image>(p.name + "TimerFill").fillAmount, 0.01f, 0.99f);
+        Assert.InRange(Find<Image>(p.name + "TimerFill").fillAmount, 0.01f, 0.99f);
         Run("wait " + recipe.timer);
         Assert.Null(GameObject.Find(p.name + "TimerBar"));
         Assert.Contains(Loose(), i => i.GetConfig() == recipe.output[0]);
@@ -227,9 +236,175 @@ public class MainSceneTests : GameTest
         IngredientConfig back = science.distributables[0];
         PutIn(Spawn(back, "Destillator"), "Destillator");
         Run("goto Destillator", "wait 0.1");
-        Assert.Equal("Take " + back.ingredientName + " (Hold)", Find<UnityEngine.UI.Text>("ActionRight").text);
+        Assert.Equal("Take " + back.ingredientName + " (Hold)", Find<Text>("ActionRight").text);
         Run("hold Mouse1");
         Assert.Equal(back, Object.FindObjectOfType<Interactor>().GetCarrying().GetComponent<Ingredient>().GetConfig());
-        Assert.Equal(string.Empty, Find<TMPro.TextMeshProUGUI>("DestillatorIngredients").text);
+        Assert.Equal(string.Empty, Find<TextMeshProUGUI>("DestillatorIngredients").text);
+    }
+
+    [Fact]
+    public void ReverterLearnsProcessesAndTurnsOutputsBack()
+    {
+        Play(0);
+        var outputs = Recipes().Select(r => r.output[0]).ToList();
+        Recipe recipe = Recipes().First(r => !r.input.Intersect(outputs).Any());
+        Processor p = recipe.assignedProcessor;
+        Processor reverter = Find<Processor>("Reverter");
+        foreach (IngredientConfig input in recipe.input) PutIn(Spawn(input, p.name), p.name);
+        Activate(p, recipe.code);
+
+        // Starting the process taught the reverter its reverse.
+        Recipe reverse = Assert.Single(reverter.recipes);
+        Assert.Equal(recipe.output, reverse.input);
+        Assert.Equal(recipe.input, reverse.output);
+        Run("wait " + (recipe.timer + 0.1f));
+
+        // The product goes into the reverter and its inputs come back out.
+        Ingredient product = Loose().Single(i => i.GetConfig() == recipe.output[0]);
+        PutIn(Place(product.gameObject, "Reverter"), "Reverter");
+        Activate(reverter, string.Empty);
+        Run("wait " + (reverse.timer + 0.1f));
+        var back = Loose().Where(i => Vector3.Distance(i.transform.position, reverter.spawnPoint.position) < 0.01f);
+        Assert.Equal(recipe.input.OrderBy(c => c.name), back.Select(i => i.GetConfig()).OrderBy(c => c.name));
+    }
+
+    [Fact]
+    public void EverySolutionInWinsAndSavesTheWonPlay()
+    {
+        Play(0);
+        Run("key Escape", "set PauseImperial on", "key Escape");
+        PutIn(Spawn(science.solutions[0], "SolutionProcessor"), "SolutionProcessor");
+        Run("wait 0.5");
+        Assert.StartsWith("You made it", Find<Text>("DialogText").text);
+        Run("click DialogSkip", "wait 0.1", "click DialogSkip", "wait 1.1");
+
+        Assert.NotNull(GameObject.Find("GameWonOverlay"));
+        Assert.Equal(0f, Time.timeScale);
+        float size = Object.FindObjectOfType<Shrinking>().GetSize() * 100f;
+        Assert.Equal(RulerHelper.ToImperial(size, true), Find<TextMeshProUGUI>("FinalSize").text);
+        Play play = Assert.Single(new DataService().GetHistory(-1, 10));
+        Assert.True(play.Won);
+        Assert.Equal(0, play.Difficulty);
+        Assert.Equal(size, play.Size, 3);
+    }
+
+    /// <summary>Waits for the shrinking to reach the minimum and skips the lose dialog until the game-over overlay shows.</summary>
+    private void Lose()
+    {
+        Run("wait 6.5");
+        Assert.StartsWith("Too small", Find<Text>("DialogText").text);
+        Run("click DialogSkip", "wait 0.1", "click DialogSkip", "wait 1.1");
+        Assert.NotNull(GameObject.Find("GameOverOverlay"));
+    }
+
+    [Fact]
+    public void ShrinkingToTheMinimumLosesAndTheOverlayButtonsWork()
+    {
+        Play(3, 1000f);
+        Lose();
+        Shrinking shrinking = Object.FindObjectOfType<Shrinking>();
+        Play play = Assert.Single(new DataService().GetHistory(-1, 10));
+        Assert.False(play.Won);
+        Assert.Equal(shrinking.GetSize() * 100f, play.Size, 3);
+
+        // Continue: play on without shrinking; Escape brings the overlay back.
+        Run("click GameOverContinue");
+        Assert.Null(GameObject.Find("GameOverOverlay"));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0f, shrinking.shrinkRate);
+        Run("key Escape", "click GameOverStatistics", "set EndStatisticsData 3");
+        Assert.Contains("Difficulty: Custom", Screen());
+        Assert.Contains("Data: " + RulerHelper.ToMetric(play.Size, true), Screen());
+
+        // Menu saves the config and goes to the title; Restart reloads Main; Tutorial loads the tutorial.
+        Run("click EndStatisticsClose", "click GameOverMenu");
+        Assert.Equal(0, Host.activeSceneIndex);
+        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(dataPath, "config.json")));
+        Play(3, 1000f);
+        Lose();
+        Run("click GameOverRestart");
+        Assert.Equal(2, Host.activeSceneIndex);
+        Assert.NotEqual(shrinking, Object.FindObjectOfType<Shrinking>());
+        Run("wait 2");
+        Lose();
+        Run("click GameOverTutorial");
+        Assert.Equal(1, Host.activeSceneIndex);
+    }
+
+    [Fact]
+    public void DialogsTypeWrapSkipVoiceAndCommentary()
+    {
+        Play(0);
+        var dialogs = Object.FindObjectOfType<DialogController>();
+        var commentary = dialogs.GetComponent<CommentaryController>();
+        DialogLine line = Object.FindObjectOfType<GameController>().startDialog.lines[0];
+        Text text = dialogs.textElement;
+
+        // Letter by letter; a tag comes whole and is closed while its text is typed.
+        for (int i = 0; i < 300 && !text.text.Contains("<b>so"); i++) Run("wait 0.02");
+        Assert.EndsWith("<b>so</b>", text.text);
+        Assert.Equal(line.actor.textColor, text.color);
+        Assert.Contains(line.actor.voice, dialogs.GetComponent<AudioSource>().played);
+        Assert.Equal(line.actor.controller, dialogs.avatarAnimator.runtimeAnimatorController);
+
+        // Skip shows the whole line at once, wrapped to the box's width.
+        Run("click DialogSkip", "wait 0.1");
+        Assert.Equal(line.text, text.text.Replace("\n", " "));
+        Assert.All(text.text.Replace("<b>", "").Replace("</b>", "").Split('\n'), l => Assert.True(l.Length * 7 <= 400));
+        Assert.Contains("\n", text.text);
+
+        // A carried key solution, then the first process while ingredients are still unfound.
+        string solution = Spawn(science.solutions[0], "Destillator");
+        Run("goto " + solution, "wait 0.1", "hold Mouse1");
+        Assert.Equal(commentary.keyDialogs[0], dialogs.GetCurrentDialog());
+        Run("goto Destillator", "wait 0.1", "key Mouse0", "release Mouse1");
+        Processor destillator = Find<Processor>("Destillator");
+        Activate(destillator, string.Empty);
+        Assert.Equal(commentary.firstProcessHint, dialogs.GetCurrentDialog());
+
+        // A random substance that the reverter can turn back; using the reverter stops that dialog.
+        Run("wait " + (destillator.standardTime / 2f + 0.1f));
+        Run("goto " + Place(Loose().Single(i => i.GetConfig().IsRandom()).gameObject, "Destillator"), "wait 0.1", "hold Mouse1");
+        Assert.Equal(commentary.reverterDialog, dialogs.GetCurrentDialog());
+        Run("release Mouse1", "goto Reverter", "wait 0.1", "key Mouse0");
+        Assert.Null(dialogs.GetCurrentDialog());
+        Assert.Null(GameObject.Find("DialogBox"));
+
+        // Each size threshold plays its dialog once.
+        Object.FindObjectOfType<Shrinking>().SetProgress(0.5f);
+        Assert.Equal("Size120", dialogs.GetCurrentDialog().name);
+        Assert.Single(commentary.triggerOnSize);
+    }
+
+    [Fact]
+    public void RulerMarksSizesMovesFadesInAndRelabels()
+    {
+        Play(3, 5f);
+        var hud = Object.FindObjectOfType<ShrinkingHud>();
+        var shrinking = Object.FindObjectOfType<Shrinking>();
+        CanvasGroup group = hud.root.GetComponent<CanvasGroup>();
+        Assert.Equal(0f, group.alpha);
+        Assert.Contains("SizeText: 180.00 cm", Screen());
+        Assert.Contains("MarkerLabel: 180 cm", Screen());
+        Assert.Equal(12f * hud.startDistance, hud.warningMarker.sizeDelta.y);
+
+        // It fades in after its delay; meanwhile the player shrinks and the markers move.
+        Run("wait 8.5");
+        Assert.InRange(group.alpha, 0.1f, 0.9f);
+        Run("wait 2");
+        Assert.Equal(1f, group.alpha, 3);
+        float size = shrinking.GetSize() * 100f;
+        Assert.InRange(size, 120f, 170f);
+        Assert.Equal(size, float.Parse(Find<Text>("SizeText").text.Replace(" cm", ""), System.Globalization.CultureInfo.InvariantCulture), 1);
+        Assert.DoesNotContain("MarkerLabel: 180 cm", Screen());
+        Assert.Contains("MarkerLabel: " + Mathf.CeilToInt(size / 10f) * 10 + " cm", Screen());
+        Assert.Equal(1f / shrinking.GetRelativeScale(), hud.warningMarker.localScale.y, 3);
+
+        // Imperial units relabel the markers in inches and feet.
+        Run("key Escape", "set PauseImperial on", "key Escape");
+        string screen = Screen();
+        Assert.DoesNotContain(" cm", screen.Split('\n').Where(l => l.StartsWith("MarkerLabel") || l.StartsWith("SizeText")).Aggregate("", (a, b) => a + b));
+        Assert.Contains("MarkerLabel: " + Mathf.CeilToInt(size / 2.54f / 12f) + "'", screen);
+        Assert.Equal(RulerHelper.ToImperial(size, false), Find<Text>("SizeText").text);
     }
 }

@@ -8,7 +8,7 @@ public class SandboxTests : GameTest
     public void SandboxPanelTunesShrinkingLive()
     {
         Start();
-        Run("click Settings", "set Sandbox on", "click Back", "set Tutorial off", "click Play", "wait 8");
+        Run("click Settings", "set Sandbox on", "set Metric on", "click Back", "set Tutorial off", "click Play", "wait 8");
         var shrinking = Object.FindObjectOfType<Shrinking>();
         var hud = Object.FindObjectOfType<ShrinkingHud>();
         Assert.True(Object.FindObjectOfType<DialogController>().mute);
