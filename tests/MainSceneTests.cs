@@ -200,6 +200,30 @@ public class MainSceneTests : GameTest
     }
 
     [Fact]
+    public void CountersFadeOnUnscaledTimeAndHideOnceFadedOut()
+    {
+        Play(0);
+        HudCounter counter = Object.FindObjectOfType<HudController>().ingredientsCounter;
+        var group = counter.GetComponent<CanvasGroup>();
+
+        // With time stopped the fade still runs, at fadeSpeed (1) per unscaled second.
+        Time.timeScale = 0f;
+        counter.Show(1f);
+        Run("wait 0.5");
+        Assert.InRange(group.alpha, 0.45f, 0.55f);
+        Run("wait 1");
+        Assert.Equal(1f, group.alpha, 3);
+
+        // The wait between fading in and out is game time; then it fades out and hides.
+        Time.timeScale = 1f;
+        Run("wait 0.9");
+        Assert.Equal(1f, group.alpha, 3);
+        Run("wait 1.2");
+        Assert.False(counter.gameObject.activeSelf);
+        Assert.Equal(0f, group.alpha);
+    }
+
+    [Fact]
     public void ProcessorsTakeInputsCodesRunTimersAndSpawnOutputs()
     {
         Play(0);
