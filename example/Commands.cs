@@ -20,7 +20,14 @@ public static class Commands
         string line;
         while (!Host.quitRequested && (line = input.ReadLine()) != null)
         {
-            Execute(line);
+            try
+            {
+                Execute(line);
+            }
+            catch (Exception e) when (e is ArgumentException || e is FormatException)
+            {
+                output.WriteLine("Error: " + e.Message);
+            }
         }
     }
 
