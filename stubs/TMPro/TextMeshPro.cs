@@ -1,5 +1,4 @@
 // Stand-in for TextMeshPro's UI text: holds its text and colour; draws nothing.
-using UnityEngine;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -7,7 +6,6 @@ namespace TMPro
     public class TMP_Text : MaskableGraphic
     {
         public string text = string.Empty;
-        public float fontSize = 36f;
     }
 
     public class TextMeshProUGUI : TMP_Text { }

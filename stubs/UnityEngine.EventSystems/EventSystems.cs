@@ -7,15 +7,10 @@ namespace UnityEngine.EventSystems
     public interface IEventSystemHandler { }
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 
     public class BaseEventData { }
 
-    public class PointerEventData : BaseEventData
-    {
-        public GameObject pointerEnter;
-        public Vector2 position;
-    }
+    public class PointerEventData : BaseEventData { }
 
     public class EventSystem : UIBehaviour
     {
@@ -28,7 +23,7 @@ namespace UnityEngine.EventSystems
         /// </summary>
         public static void MovePointer(GameObject target)
         {
-            var data = new PointerEventData { pointerEnter = target };
+            var data = new PointerEventData();
             GameObject old = hovered;
             hovered = target;
             for (Transform t = old != null ? old.transform : null; t != null; t = t.parent)

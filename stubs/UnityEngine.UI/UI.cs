@@ -10,13 +10,10 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
     public abstract class MaskableGraphic : Graphic { }
-
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public class Text : MaskableGraphic
     {
@@ -24,29 +21,19 @@ namespace UnityEngine.UI
         public Font font;
         public int fontSize = 14;
         public FontStyle fontStyle;
-        public TextAnchor alignment;
-        public bool supportRichText = true;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         public Sprite sprite;
-        public Type type;
         public float fillAmount = 1f;
-        public bool preserveAspect;
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture;
-    }
+    public class RawImage : MaskableGraphic { }
 
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
     }
 
     public class Button : Selectable
@@ -107,8 +94,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public void SetIsOnWithoutNotify(bool value) { m_IsOn = value; }
-
         /// <summary>A click: flips the toggle, or in a group without switch-off, turns it on.</summary>
         public void Press()
         {
@@ -131,9 +116,6 @@ namespace UnityEngine.UI
         public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, false); } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, false); } }
         public float value { get { return m_Value; } set { Set(value, true); } }
-        public float normalizedValue { get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); } }
-
-        public void SetValueWithoutNotify(float input) { Set(input, false); }
 
         private void Set(float input, bool notify)
         {
@@ -153,8 +135,6 @@ namespace UnityEngine.UI
         public class OptionData
         {
             public string text;
-            public Sprite image;
-            public OptionData() { }
             public OptionData(string text) { this.text = text; }
         }
 
@@ -163,7 +143,7 @@ namespace UnityEngine.UI
         [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private int m_Value;
 
-        public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
+        public List<OptionData> options { get { return m_Options; } }
 
         public int value
         {
@@ -178,17 +158,9 @@ namespace UnityEngine.UI
             }
         }
 
-        public void SetValueWithoutNotify(int input) { m_Value = Mathf.Clamp(input, 0, Mathf.Max(0, m_Options.Count - 1)); RefreshShownValue(); }
-
         public void AddOptions(List<string> options)
         {
             foreach (string o in options) m_Options.Add(new OptionData(o));
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<OptionData> options)
-        {
-            m_Options.AddRange(options);
             RefreshShownValue();
         }
 
@@ -210,23 +182,11 @@ namespace UnityEngine.UI
     {
         public RectTransform content;
         public RectTransform viewport;
-        public bool horizontal;
-        public bool vertical = true;
         public float verticalNormalizedPosition = 1f;
     }
 
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-
-        public ScaleMode uiScaleMode;
         public Vector2 referenceResolution = new Vector2(800f, 600f);
-        public float matchWidthOrHeight;
-    }
-
-    public class LayoutElement : UIBehaviour
-    {
-        public float preferredHeight = -1f;
-        public float preferredWidth = -1f;
     }
 }

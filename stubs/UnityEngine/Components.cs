@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine's rendering, audio and animation pieces (Camera, Renderer, Material,
 // Shader, textures, Font, AudioSource, AudioClip, Animator, Animation, Canvas, CanvasGroup). It draws
 // and plays nothing: each keeps what was set or played so the game can read it back.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,8 +9,6 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public float depth;
         public RenderTexture targetTexture;
         /// <summary>How many times Render was called; the stand-in draws nothing.</summary>
         public int renderCount;
@@ -92,7 +89,6 @@ namespace UnityEngine
         }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         private T Get<T>(int id, T fallback)
         {
@@ -100,12 +96,10 @@ namespace UnityEngine
             return properties.TryGetValue(id, out v) && v is T ? (T)v : fallback;
         }
 
-        public bool HasProperty(string name) { return properties.ContainsKey(Shader.PropertyToID(name)); }
         public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
         public void SetColor(int id, Color value) { properties[id] = value; }
         public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
         public Color GetColor(int id) { return Get(id, Color.white); }
-        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
         public void SetFloat(int id, float value) { properties[id] = value; }
         public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
         public float GetFloat(int id) { return Get(id, 0f); }
@@ -113,17 +107,12 @@ namespace UnityEngine
         public void SetTexture(int id, Texture value) { properties[id] = value; }
         public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
         public Texture GetTexture(int id) { return Get<Texture>(id, null); }
-        public void EnableKeyword(string keyword) { properties[Shader.PropertyToID("keyword:" + keyword)] = true; }
-        public void DisableKeyword(string keyword) { properties.Remove(Shader.PropertyToID("keyword:" + keyword)); }
     }
 
     public class Renderer : Component
     {
         public Material sharedMaterial;
-        [SerializeField] private bool m_Enabled = true;
         private bool ownsMaterial;
-
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
         /// <summary>The renderer's own copy of its material, made on first use.</summary>
         public Material material
@@ -137,34 +126,18 @@ namespace UnityEngine
                 }
                 return sharedMaterial;
             }
-            set
-            {
-                sharedMaterial = value;
-                ownsMaterial = true;
-            }
         }
-
-        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
     }
 
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
 
-    public class Mesh : Object { }
-
-    public class MeshFilter : Component
-    {
-        public Mesh sharedMesh;
-        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
-    }
+    public class MeshFilter : Component { }
 
     public class Texture : Object
     {
         public int width;
         public int height;
     }
-
-    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5, RGB24 = 3 }
 
     public class Texture2D : Texture
     {
@@ -179,8 +152,6 @@ namespace UnityEngine
             pixels = new Color[width * height];
         }
 
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-
         /// <summary>Copies from RenderTexture.active; the stand-in renders nothing, so the pixels are clear.</summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
@@ -188,14 +159,11 @@ namespace UnityEngine
         }
 
         public void Apply() { appliedPixels = (Color[])pixels.Clone(); }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
-        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
     }
 
     public class RenderTexture : Texture
     {
         public static RenderTexture active;
-        public int depth;
         /// <summary>Temporary textures handed out and not yet released.</summary>
         internal static readonly List<RenderTexture> temporary = new List<RenderTexture>();
 
@@ -203,7 +171,6 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
         }
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
@@ -219,20 +186,12 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture;
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture };
-        }
     }
 
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal }
 
     public struct CharacterInfo
     {
-        public int index;
-        public int size;
-        public FontStyle style;
         public int advance;
     }
 
@@ -245,7 +204,6 @@ namespace UnityEngine
         public float advanceRatio = 0.5f;
         private readonly HashSet<string> glyphs = new HashSet<string>();
 
-        public Font() { }
         public Font(string name) { this.name = name; }
 
         public void RequestCharactersInTexture(string characters, int size, FontStyle style)
@@ -257,32 +215,20 @@ namespace UnityEngine
         {
             info = new CharacterInfo();
             if (!glyphs.Contains(GlyphKey(ch, size, style))) return false;
-            info = new CharacterInfo { index = ch, size = size, style = style, advance = Mathf.RoundToInt(size * advanceRatio) };
+            info = new CharacterInfo { advance = Mathf.RoundToInt(size * advanceRatio) };
             return true;
         }
 
         private static string GlyphKey(char ch, int size, FontStyle style) { return ch + "/" + size + "/" + style; }
     }
 
-    public class AudioClip : Object
-    {
-        public float length = 1f;
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, length = (float)lengthSamples / frequency };
-        }
-    }
+    public class AudioClip : Object { }
 
     /// <summary>Plays nothing; remembers what was played, at what volume and where.</summary>
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
         public float pitch = 1f;
-        public bool loop;
-        public bool playOnAwake = true;
-        public Audio.AudioMixerGroup outputAudioMixerGroup;
         private bool playing;
         /// <summary>Every clip started on this source, in order.</summary>
         public readonly List<AudioClip> played = new List<AudioClip>();
@@ -296,13 +242,9 @@ namespace UnityEngine
             public float volume;
         }
 
-        public bool isPlaying { get { return playing && (loop || clip == null || playedAt + clip.length / Mathf.Max(Mathf.Abs(pitch), 0.01f) > Time.unscaledTime); } }
-        private float playedAt;
-
         public void Play()
         {
             playing = true;
-            playedAt = Time.unscaledTime;
             played.Add(clip);
         }
 
@@ -310,17 +252,13 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale) { played.Add(clip); }
 
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { PlayClipAtPoint(clip, position, 1f); }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
         {
             playedAtPoint.Add(new ClipAtPoint { clip = clip, position = position, volume = volume });
         }
     }
 
-    public class AudioListener : Behaviour
-    {
-        public static float volume = 1f;
-    }
+    public class AudioListener : Behaviour { }
 
     public class RuntimeAnimatorController : Object { }
 
@@ -338,13 +276,7 @@ namespace UnityEngine
             triggers.Add(name);
         }
 
-        public void ResetTrigger(string name) { parameters.Remove(name); }
         public void SetBool(string name, bool value) { parameters[name] = value; }
-        public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public void Play(string stateName) { parameters["state:" + stateName] = true; }
     }
 
     public class AnimationClip : Object
@@ -367,37 +299,20 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
-    public class Canvas : Behaviour
-    {
-        public RenderMode renderMode;
-        public Camera worldCamera;
-        public float scaleFactor = 1f;
-        public int sortingOrder;
-    }
+    public class Canvas : Behaviour { }
 
     public class CanvasRenderer : Component { }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
-        public bool ignoreParentGroups;
     }
 
-    public class Light : Behaviour
-    {
-        public Color color = Color.white;
-        public float intensity = 1f;
-    }
+    public class Light : Behaviour { }
 }
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixerGroup : Object { }
-
     /// <summary>Keeps the exposed parameters that were set.</summary>
     public class AudioMixer : Object
     {
@@ -410,6 +325,5 @@ namespace UnityEngine.Audio
         }
 
         public bool GetFloat(string name, out float value) { return exposed.TryGetValue(name, out value); }
-        public bool ClearFloat(string name) { return exposed.Remove(name); }
     }
 }

@@ -13,22 +13,11 @@ namespace UnityEngine
     {
         internal readonly Type[] types;
         public RequireComponentAttribute(Type type) { types = new[] { type }; }
-        public RequireComponentAttribute(Type type, Type type2) { types = new[] { type, type2 }; }
-        public RequireComponentAttribute(Type type, Type type2, Type type3) { types = new[] { type, type2, type3 }; }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeFieldAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspectorAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName; public string menuName; public int order; }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponentAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditModeAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class MinAttribute : Attribute { public MinAttribute(float min) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string menuName; }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute(int minLines, int maxLines) { } }
 
     public static class Time
     {
@@ -42,9 +31,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float timeSinceLevelLoad { get; internal set; }
-        public static float fixedTime { get { return time; } }
         public static int frameCount { get; private set; }
 
         internal static void BeginFrame()
@@ -78,24 +65,19 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
-        public static Vector3 mousePosition = Vector3.zero;
-
         public static bool anyKey { get { return held.Count > 0; } }
         public static bool anyKeyDown { get { return down.Count > 0; } }
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
         public static float GetAxis(string axisName)
         {
             float v;
             return axes.TryGetValue(axisName, out v) ? v : 0f;
         }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
         internal static void Press(KeyCode key)
         {
@@ -131,18 +113,12 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Host.log(Convert.ToString(message, CultureInfo.InvariantCulture)); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Host.log("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Host.log("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Host.log("Exception: " + exception); }
     }
 
     public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
-
-    public enum RuntimePlatform { LinuxPlayer = 13 }
 
     public static class Application
     {
@@ -152,9 +128,6 @@ namespace UnityEngine
         {
             get { return dataPathOverride ?? Path.Combine(Path.GetTempPath(), "game-data"); }
         }
-
-        public static bool isEditor { get { return false; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 
         /// <summary>The OS culture's language; the invariant culture counts as English.</summary>
         public static SystemLanguage systemLanguage
@@ -197,7 +170,6 @@ namespace UnityEngine
         public int width;
         public int height;
         public int refreshRate;
-        public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
     }
 
     public static class Screen
@@ -255,8 +227,6 @@ namespace UnityEngine
     public static class RenderSettings
     {
         public static float fogDensity = 0.01f;
-        public static bool fog;
-        public static Color fogColor = Color.gray;
     }
 
     /// <summary>Kept as "key=type:value" lines in a file under Application.persistentDataPath.</summary>
@@ -307,17 +277,7 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, "i:" + value.ToString(CultureInfo.InvariantCulture)); }
-        public static void SetFloat(string key, float value) { Set(key, "f:" + value.ToString("R", CultureInfo.InvariantCulture)); }
-        public static void SetString(string key, string value) { Set(key, "s:" + value); }
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { string v = Get(key, "i"); return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture); }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { string v = Get(key, "f"); return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture); }
-        public static string GetString(string key) { return GetString(key, string.Empty); }
-        public static string GetString(string key, string defaultValue) { return Get(key, "s") ?? defaultValue; }
-        public static bool HasKey(string key) { return Values().ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values().Remove(key)) Save(); }
-        public static void DeleteAll() { Values().Clear(); Save(); }
     }
 
     [Serializable]
@@ -339,8 +299,6 @@ namespace UnityEngine
             this.keys = (Keyframe[])keys.Clone();
             Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time));
         }
-
-        public int length { get { return keys.Length; } }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
@@ -368,21 +326,18 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
-        public int buildIndex;
         public string name;
     }
 
     public static class SceneManager
     {
         public static void LoadScene(int sceneBuildIndex) { Host.RequestScene(sceneBuildIndex); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Host.RequestScene(sceneBuildIndex); }
         public static void LoadScene(string sceneName) { Host.RequestScene(sceneName); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Host.RequestScene(sceneName); }
-        public static Scene GetActiveScene() { return new Scene { buildIndex = Host.activeSceneIndex, name = Host.SceneName(Host.activeSceneIndex) }; }
-        public static int sceneCountInBuildSettings { get { return Host.SceneCount; } }
+        public static Scene GetActiveScene() { return new Scene { name = Host.SceneName(Host.activeSceneIndex) }; }
     }
 }

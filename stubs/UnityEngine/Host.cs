@@ -13,9 +13,7 @@ namespace UnityEngine
     {
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private static readonly List<KeyValuePair<Object, float>> timedDestroys = new List<KeyValuePair<Object, float>>();
         private static readonly List<Object> pendingDestroys = new List<Object>();
-        private static readonly HashSet<GameObject> keptOnLoad = new HashSet<GameObject>();
         private static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
         private static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
         private static int loading;
@@ -43,9 +41,7 @@ namespace UnityEngine
             foreach (GameObject go in objects.ToArray()) go.destroyed = true;
             objects.Clear();
             coroutines.Clear();
-            timedDestroys.Clear();
             pendingDestroys.Clear();
-            keptOnLoad.Clear();
             scenes.Clear();
             loading = 0;
             pendingScene = -1;
@@ -126,12 +122,6 @@ namespace UnityEngine
                 if (!go.destroyed && !go.isAsset) list.Add(go);
             }
             return list;
-        }
-
-        /// <summary>The active GameObject of the scene with that name, or null.</summary>
-        public static GameObject Find(string name)
-        {
-            return GameObject.Find(name);
         }
 
         // ---------- engine internals ----------
@@ -263,11 +253,6 @@ namespace UnityEngine
             Debug.LogException(e);
         }
 
-        internal static bool HasMessage(Type type, string message, int argCount)
-        {
-            return FindMethod(type, message, argCount) != null;
-        }
-
         private static MethodInfo FindMethod(Type type, string message, int argCount)
         {
             string key = type.FullName + "." + message + "/" + argCount;
@@ -352,14 +337,6 @@ namespace UnityEngine
             if (co != null) co.done = true;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in coroutines)
-            {
-                if (co.owner == (object)owner && co.routine == routine) co.done = true;
-            }
-        }
-
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine co in coroutines)
@@ -385,10 +362,7 @@ namespace UnityEngine
         {
             object w = co.waitingOn;
             if (w is WaitForSeconds) return Time.time < co.resumeAt;
-            if (w is WaitForSecondsRealtime) return Time.unscaledTime < co.resumeAt;
             if (w is Coroutine) return !((Coroutine)w).done;
-            if (w is WaitUntil) return !((WaitUntil)w).predicate();
-            if (w is WaitWhile) return ((WaitWhile)w).predicate();
             return false;
         }
 
@@ -423,7 +397,6 @@ namespace UnityEngine
                     continue;
                 }
                 if (current is WaitForSeconds) co.resumeAt = Time.time + ((WaitForSeconds)current).seconds;
-                if (current is WaitForSecondsRealtime) co.resumeAt = Time.unscaledTime + ((WaitForSecondsRealtime)current).seconds;
                 if (current is Coroutine && ((Coroutine)current).done) continue;
                 return;
             }
@@ -431,17 +404,10 @@ namespace UnityEngine
 
         // ---------- destruction and scenes ----------
 
-        internal static void Destroy(Object obj, float delay)
+        internal static void Destroy(Object obj)
         {
             if (ReferenceEquals(obj, null)) return;
-            if (delay > 0f) timedDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
-            else pendingDestroys.Add(obj);
-        }
-
-        internal static void KeepOnLoad(Object target)
-        {
-            var go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) keptOnLoad.Add(go.transform.root.gameObject);
+            pendingDestroys.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -486,14 +452,6 @@ namespace UnityEngine
 
         private static void EndOfFrame()
         {
-            for (int i = timedDestroys.Count - 1; i >= 0; i--)
-            {
-                if (Time.time >= timedDestroys[i].Value)
-                {
-                    pendingDestroys.Add(timedDestroys[i].Key);
-                    timedDestroys.RemoveAt(i);
-                }
-            }
             foreach (Object o in pendingDestroys.ToArray()) DestroyNow(o);
             pendingDestroys.Clear();
             if (pendingScene >= 0) SwitchScene();
@@ -515,7 +473,6 @@ namespace UnityEngine
         }
 
         internal static string SceneName(int index) { return index >= 0 && index < scenes.Count ? scenes[index].Key : string.Empty; }
-        internal static int SceneCount { get { return scenes.Count; } }
 
         private static void SwitchScene()
         {
@@ -523,7 +480,7 @@ namespace UnityEngine
             pendingScene = -1;
             foreach (GameObject go in objects.ToArray())
             {
-                if (go.destroyed || go.transform.parent != null || keptOnLoad.Contains(go)) continue;
+                if (go.destroyed || go.transform.parent != null) continue;
                 DestroyNow(go);
             }
             coroutines.RemoveAll(c => c.done || c.owner.destroyed);

@@ -96,11 +96,11 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in Fields(src.GetType()))
             {
-                f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, map, 0));
+                f.SetValue(dst, CopyValue(f.GetValue(src), map, 0));
             }
         }
 
-        private static object CopyValue(object value, Type declared, Dictionary<Object, Object> map, int depth)
+        private static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
         {
             if (value == null) return null;
             var obj = value as Object;
@@ -116,19 +116,18 @@ namespace UnityEngine
             {
                 var src = (Array)value;
                 Array arr = Array.CreateInstance(t.GetElementType(), src.Length);
-                for (int i = 0; i < src.Length; i++) arr.SetValue(CopyValue(src.GetValue(i), t.GetElementType(), map, depth), i);
+                for (int i = 0; i < src.Length; i++) arr.SetValue(CopyValue(src.GetValue(i), map, depth), i);
                 return arr;
             }
             if (value is IList && t.IsGenericType)
             {
                 var list = (IList)Create(t);
-                Type element = t.GetGenericArguments()[0];
-                foreach (object o in (IList)value) list.Add(CopyValue(o, element, map, depth));
+                foreach (object o in (IList)value) list.Add(CopyValue(o, map, depth));
                 return list;
             }
             if (depth > MaxDepth) return null;
             object result = t.IsValueType ? value : Create(t);
-            foreach (FieldInfo f in Fields(t)) f.SetValue(result, CopyValue(f.GetValue(value), f.FieldType, map, depth + 1));
+            foreach (FieldInfo f in Fields(t)) f.SetValue(result, CopyValue(f.GetValue(value), map, depth + 1));
             return result;
         }
     }
