@@ -73,7 +73,7 @@ public static class Commands
                 Host.Frame();
                 break;
             case "goto":
-                GoTo(Find(arg));
+                GoTo(GameObject.Find(arg) ?? Described(arg) ?? Find(arg));
                 Host.Frame();
                 break;
             case "screen":
@@ -116,24 +116,66 @@ public static class Commands
         else throw new ArgumentException(go.name + " has no Slider, Toggle or Dropdown");
     }
 
-    /// <summary>Puts the player a step in front of the target, facing it.</summary>
+    /// <summary>The nearest interactable the player doesn't carry whose label (as the HUD shows it) is that text.</summary>
+    private static GameObject Described(string description)
+    {
+        var player = UnityEngine.Object.FindObjectOfType<FirstPersonController>();
+        Interactable carried = player.GetComponentInChildren<Interactor>().GetCarrying();
+        GameObject nearest = null;
+        foreach (Interactable i in UnityEngine.Object.FindObjectsOfType<Interactable>())
+        {
+            if (i.description != description || i == carried) continue;
+            if (nearest == null || Vector3.Distance(i.transform.position, player.transform.position) < Vector3.Distance(nearest.transform.position, player.transform.position))
+            {
+                nearest = i.gameObject;
+            }
+        }
+        return nearest;
+    }
+
+    /// <summary>
+    /// Puts the player a step in front of the target, facing it, as if walking there: on the side
+    /// the player comes from, or the nearest side from which nothing hides it.
+    /// </summary>
     private static void GoTo(GameObject target)
     {
         var player = UnityEngine.Object.FindObjectOfType<FirstPersonController>();
         Transform body = player.transform;
         Camera cam = player.GetComponentInChildren<Camera>();
+        Interactor interactor = cam.GetComponent<Interactor>();
         Interactable interactable = target.GetComponent<Interactable>();
         Vector3 focus = interactable != null ? interactable.GetFocusPoint() : target.transform.position;
         Vector3 away = body.position - focus;
         away.y = 0f;
         if (away.sqrMagnitude < 1e-6f) away = -Vector3.forward;
         float step = 0.7f * body.localScale.y;
+        float eyeHeight = cam.transform.position.y - body.position.y;
         Vector3 position = focus + away.normalized * step;
+        for (int i = 0; i < 8; i++)
+        {
+            // Tries 0, 45, -45, 90, ... degrees around the target.
+            float angle = (i + 1) / 2 * 45f * (i % 2 == 0 ? 1f : -1f);
+            Vector3 candidate = focus + Quaternion.Euler(0f, angle, 0f) * away.normalized * step;
+            Vector3 eye = new Vector3(candidate.x, body.position.y + eyeHeight, candidate.z);
+            RaycastHit hit;
+            if (!Physics.Raycast(eye, focus - eye, out hit, Vector3.Distance(eye, focus) + 0.5f, interactor.interactionLayers) || hit.collider.transform.IsChildOf(target.transform))
+            {
+                position = candidate;
+                break;
+            }
+        }
         body.position = new Vector3(position.x, body.position.y, position.z);
         Vector3 look = focus - cam.transform.position;
         body.rotation = Quaternion.LookRotation(new Vector3(look.x, 0f, look.z));
         cam.transform.localRotation = Quaternion.Euler(-Mathf.Atan2(look.y, new Vector2(look.x, look.z).magnitude) * Mathf.Rad2Deg, 0f, 0f);
         player.GetMouseLook().Init(body, cam.transform);
+
+        // What the player carries comes along.
+        Interactable carried = interactor.GetCarrying();
+        if (carried != null)
+        {
+            carried.transform.position = interactor.interactionTarget.position + cam.transform.TransformDirection(carried.carryOffset);
+        }
     }
 
     private static void Screen()

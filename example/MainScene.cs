@@ -44,6 +44,15 @@ public static class MainScene
         reverter.processorList = processors;
         SolutionProcessor solProc = SolutionProcessor(new Vector3(-5f, 0.5f, 0f), solutions);
 
+        // Dispensers: a processor with no input and one fixed recipe gives its distributable each time it runs.
+        for (int i = 0; i < distributables.Length; i++)
+        {
+            string name = distributables[i].ingredientName + "Dispenser";
+            Processor dispenser = MainParts.Processor(name, new Vector3(-2.5f + 2.5f * i, 0.5f, 6f), substances, 0, 0, 1f, 0, 0, null);
+            dispenser.allowExtraction = false;
+            dispenser.AssignRecipe(new Recipe(new List<IngredientConfig>(), 1f, distributables[i]));
+        }
+
         // Science: recipes, start ingredients and hints, spawned at the children named IngredientSpawns and HintSpawns.
         GameObject scienceGo = Kit.Obj("ScienceController", null, typeof(ScienceController));
         var science = scienceGo.GetComponent<ScienceController>();

@@ -292,12 +292,35 @@ public class MainSceneTests : GameTest
         Assert.Equal(recipe.input.OrderBy(c => c.name), back.Select(i => i.GetConfig()).OrderBy(c => c.name));
     }
 
+    /// <summary>
+    /// Plays the level as a player reading the hints would, with commands only: each recipe whose
+    /// inputs are at hand (distributables come from their dispensers), then every solution into the
+    /// solution processor.
+    /// </summary>
+    private void PlayToTheEnd()
+    {
+        var todo = Recipes();
+        while (todo.Count > 0)
+        {
+            Recipe r = todo.First(x => x.input.All(i => science.distributables.Contains(i) || Loose().Any(l => l.GetConfig() == i)));
+            foreach (IngredientConfig input in r.input)
+            {
+                if (science.distributables.Contains(input)) Run("goto " + input.ingredientName + "Dispenser", "wait 0.1", "key Mouse0", "wait 1.2");
+                PutIn(input.ingredientName, r.assignedProcessor.name);
+            }
+            Activate(r.assignedProcessor, r.code);
+            Run("wait " + (r.timer + 0.5f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+            todo.Remove(r);
+        }
+        foreach (IngredientConfig solution in science.solutions) PutIn(solution.ingredientName, "SolutionProcessor");
+    }
+
     [Fact]
     public void EverySolutionInWinsAndSavesTheWonPlay()
     {
         Play(0);
         Run("key Escape", "set PauseImperial on", "key Escape");
-        PutIn(Spawn(science.solutions[0], "SolutionProcessor"), "SolutionProcessor");
+        PlayToTheEnd();
         Run("wait 0.5");
         Assert.StartsWith("You made it", Find<Text>("DialogText").text);
         Run("click DialogSkip", "wait 0.1", "click DialogSkip", "wait 1.1");
