@@ -113,7 +113,7 @@ namespace UnityEngine
             for (int i = 0; i < frames && !quitRequested; i++) Frame();
         }
 
-        /// <summary>Every active GameObject of the loaded scene, in creation order.</summary>
+        /// <summary>Every GameObject of the loaded scene, active or not, in creation order.</summary>
         public static List<GameObject> SceneObjects()
         {
             var list = new List<GameObject>();
