@@ -69,11 +69,13 @@ public static class Commands
                 Host.Frame();
                 break;
             case "hover":
-                EventSystem.MovePointer(arg == "none" ? null : Find(arg));
+                GameObject over = arg == "none" ? null : Find(arg);
+                Host.Dispatch(() => EventSystem.MovePointer(over));
                 Host.Frame();
                 break;
             case "goto":
-                GoTo(GameObject.Find(arg) ?? Described(arg) ?? Find(arg));
+                FirstPersonController player = Player();
+                GoTo(player, GameObject.Find(arg) ?? Described(player, arg) ?? throw new ArgumentException("Nothing named " + arg));
                 Host.Frame();
                 break;
             case "screen":
@@ -96,30 +98,48 @@ public static class Commands
         return go;
     }
 
+    /// <summary>A click as the event system gives it: what the game throws is logged and play goes on.</summary>
     private static void Click(GameObject go)
     {
         Button button = go.GetComponent<Button>();
         Toggle toggle = go.GetComponent<Toggle>();
-        if (button != null) button.Press();
-        else if (toggle != null) toggle.Press();
-        else throw new ArgumentException(go.name + " has no Button");
+        if (button != null) Host.Dispatch(button.Press);
+        else if (toggle != null) Host.Dispatch(toggle.Press);
+        else throw new ArgumentException(go.name + " has no Button or Toggle");
     }
 
+    /// <summary>Moves a control as the player would: only one that can be used now.</summary>
     private static void Set(GameObject go, string value)
     {
         Slider slider = go.GetComponent<Slider>();
         Toggle toggle = go.GetComponent<Toggle>();
         Dropdown dropdown = go.GetComponent<Dropdown>();
-        if (slider != null) slider.value = float.Parse(value, CultureInfo.InvariantCulture);
-        else if (toggle != null) toggle.isOn = value == "on" || value == "true" || value == "1";
-        else if (dropdown != null) dropdown.value = int.Parse(value, CultureInfo.InvariantCulture);
-        else throw new ArgumentException(go.name + " has no Slider, Toggle or Dropdown");
+        Selectable control = (Selectable)slider ?? (Selectable)toggle ?? dropdown;
+        if (control == null) throw new ArgumentException(go.name + " has no Slider, Toggle or Dropdown");
+        if (!control.interactable || !control.isActiveAndEnabled) throw new ArgumentException(go.name + " can't be used now");
+        if (slider != null)
+        {
+            float number = float.Parse(value, CultureInfo.InvariantCulture);
+            Host.Dispatch(() => slider.value = number);
+        }
+        else if (toggle != null) Host.Dispatch(() => toggle.isOn = value == "on" || value == "true" || value == "1");
+        else
+        {
+            int index = int.Parse(value, CultureInfo.InvariantCulture);
+            Host.Dispatch(() => dropdown.value = index);
+        }
+    }
+
+    private static FirstPersonController Player()
+    {
+        var player = UnityEngine.Object.FindObjectOfType<FirstPersonController>();
+        if (player == null) throw new ArgumentException("No player in this scene");
+        return player;
     }
 
     /// <summary>The nearest interactable the player doesn't carry whose label (as the HUD shows it) is that text.</summary>
-    private static GameObject Described(string description)
+    private static GameObject Described(FirstPersonController player, string description)
     {
-        var player = UnityEngine.Object.FindObjectOfType<FirstPersonController>();
         Interactable carried = player.GetComponentInChildren<Interactor>().GetCarrying();
         GameObject nearest = null;
         foreach (Interactable i in UnityEngine.Object.FindObjectsOfType<Interactable>())
@@ -137,9 +157,8 @@ public static class Commands
     /// Puts the player a step in front of the target, facing it, as if walking there: on the side
     /// the player comes from, or the nearest side from which nothing hides it.
     /// </summary>
-    private static void GoTo(GameObject target)
+    private static void GoTo(FirstPersonController player, GameObject target)
     {
-        var player = UnityEngine.Object.FindObjectOfType<FirstPersonController>();
         Transform body = player.transform;
         Camera cam = player.GetComponentInChildren<Camera>();
         Interactor interactor = cam.GetComponent<Interactor>();
@@ -153,7 +172,7 @@ public static class Commands
         Vector3 position = focus + away.normalized * step;
         for (int i = 0; i < 8; i++)
         {
-            // Tries 0, 45, -45, 90, ... degrees around the target.
+            // Tries 0, -45, 45, -90, ... degrees around the target.
             float angle = (i + 1) / 2 * 45f * (i % 2 == 0 ? 1f : -1f);
             Vector3 candidate = focus + Quaternion.Euler(0f, angle, 0f) * away.normalized * step;
             Vector3 eye = new Vector3(candidate.x, body.position.y + eyeHeight, candidate.z);

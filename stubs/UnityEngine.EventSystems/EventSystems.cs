@@ -19,7 +19,7 @@ namespace UnityEngine.EventSystems
         /// <summary>
         /// Moves the pointer onto target (or off everything with null): what it leaves, and each
         /// parent of it that the new target is not under, gets OnPointerExit; target and its parents
-        /// that it was not over before get OnPointerEnter.
+        /// that it was not over before get OnPointerEnter (active, enabled handlers only).
         /// </summary>
         public static void MovePointer(GameObject target)
         {
@@ -29,12 +29,12 @@ namespace UnityEngine.EventSystems
             for (Transform t = old != null ? old.transform : null; t != null; t = t.parent)
             {
                 if (target != null && target.transform.IsChildOf(t)) break;
-                foreach (IPointerExitHandler h in t.GetComponents<IPointerExitHandler>()) h.OnPointerExit(data);
+                foreach (IPointerExitHandler h in t.GetComponents<IPointerExitHandler>()) if (((Behaviour)h).isActiveAndEnabled) h.OnPointerExit(data);
             }
             for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
             {
                 if (old != null && old.transform.IsChildOf(t)) break;
-                foreach (IPointerEnterHandler h in t.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(data);
+                foreach (IPointerEnterHandler h in t.GetComponents<IPointerEnterHandler>()) if (((Behaviour)h).isActiveAndEnabled) h.OnPointerEnter(data);
             }
         }
 

@@ -113,17 +113,18 @@ namespace UnityEngine.UI
         [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private float m_Value;
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, false); } }
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, false); } }
-        public float value { get { return m_Value; } set { Set(value, true); } }
+        // A new range clamps the value, which fires onValueChanged when it changes it.
+        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
+        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
+        public float value { get { return m_Value; } set { Set(value); } }
 
-        private void Set(float input, bool notify)
+        private void Set(float input)
         {
             float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
             if (wholeNumbers) v = Mathf.Round(v);
             if (m_Value == v) return;
             m_Value = v;
-            if (notify) onValueChanged.Invoke(v);
+            onValueChanged.Invoke(v);
         }
     }
 
@@ -150,11 +151,11 @@ namespace UnityEngine.UI
             get { return m_Value; }
             set
             {
-                int v = Mathf.Clamp(value, 0, Mathf.Max(0, m_Options.Count - 1));
-                if (v == m_Value) return;
-                m_Value = v;
+                // Ignored without options; otherwise a new value is clamped to them and reported.
+                if (value == m_Value || m_Options.Count == 0) return;
+                m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
                 RefreshShownValue();
-                onValueChanged.Invoke(v);
+                onValueChanged.Invoke(m_Value);
             }
         }
 

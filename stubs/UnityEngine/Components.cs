@@ -72,7 +72,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<int, object> properties = new Dictionary<int, object>();
         public Shader shader;
-        public int renderQueue = 2000;
 
         public Material(Shader shader)
         {
@@ -84,7 +83,6 @@ namespace UnityEngine
         {
             shader = source.shader;
             name = source.name;
-            renderQueue = source.renderQueue;
             foreach (var p in source.properties) properties[p.Key] = p.Value;
         }
 

@@ -21,7 +21,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        public const float frameTime = 1f / 60f;
+        internal const float frameTime = 1f / 60f;
         internal static bool inFixedStep;
         private static float scaledDelta;
 
@@ -30,7 +30,6 @@ namespace UnityEngine
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : scaledDelta; } }
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; private set; }
 
@@ -39,7 +38,6 @@ namespace UnityEngine
             unscaledDeltaTime = frameTime;
             scaledDelta = frameTime * timeScale;
             time += scaledDelta;
-            unscaledTime += frameTime;
             timeSinceLevelLoad += scaledDelta;
             frameCount++;
         }
@@ -47,10 +45,10 @@ namespace UnityEngine
         internal static void ResetClock()
         {
             timeScale = 1f;
+            fixedDeltaTime = 0.02f;
             scaledDelta = 0f;
             unscaledDeltaTime = 0f;
             time = 0f;
-            unscaledTime = 0f;
             timeSinceLevelLoad = 0f;
             frameCount = 0;
         }

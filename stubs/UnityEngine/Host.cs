@@ -38,7 +38,11 @@ namespace UnityEngine
         /// <summary>Forgets every object, scene, key and setting, as a fresh start of the player.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToArray()) go.destroyed = true;
+            foreach (GameObject go in objects.ToArray())
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             objects.Clear();
             coroutines.Clear();
             pendingDestroys.Clear();
@@ -57,6 +61,10 @@ namespace UnityEngine
             QualitySettings.SetQualityLevel(QualitySettings.names.Length - 1);
             PlayerPrefs.Reload();
             EventSystem.ResetPointer();
+            Physics.ResetContacts();
+            AudioSource.playedAtPoint.Clear();
+            RenderTexture.active = null;
+            RenderTexture.temporary.Clear();
         }
 
         public static void SetPersistentDataPath(string path)
@@ -80,6 +88,19 @@ namespace UnityEngine
             return go;
         }
 
+        /// <summary>Runs a UI event as the event system does: what the game throws is logged and play goes on.</summary>
+        public static void Dispatch(Action uiEvent)
+        {
+            try
+            {
+                uiEvent();
+            }
+            catch (Exception e)
+            {
+                Report(e);
+            }
+        }
+
         public static void PressKey(KeyCode key) { Input.Press(key); }
         public static void ReleaseKey(KeyCode key) { Input.Release(key); }
         public static void SetAxis(string name, float value) { Input.axes[name] = value; }
@@ -100,9 +121,8 @@ namespace UnityEngine
                 Time.inFixedStep = false;
             }
             Send("Update");
-            RunCoroutines(false);
+            RunCoroutines();
             Send("LateUpdate");
-            RunCoroutines(true);
             EndOfFrame();
         }
 
@@ -156,14 +176,6 @@ namespace UnityEngine
                     if (t != null && go.GetComponent(t) == null) AddComponent(go, t);
                 }
             }
-            if (IsUiType(type) && !(go.transform is RectTransform))
-            {
-                var rt = new RectTransform();
-                rt.gameObject = go;
-                rt.TakeHierarchyFrom(go.transform);
-                go.ReplaceTransform(rt);
-            }
-            if (type == typeof(Transform) || type == typeof(RectTransform)) return go.transform;
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = go;
             go.components.Add(c);
@@ -306,14 +318,14 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends a message to every active, enabled MonoBehaviour of a GameObject.</summary>
+        /// <summary>Sends a message to every MonoBehaviour of an active GameObject, enabled or not, as physics messages go.</summary>
         internal static void SendTo(GameObject go, string message, object arg)
         {
             if (go == null || go.destroyed || go.isAsset || !go.activeInHierarchy) return;
             foreach (Component c in go.components.ToArray())
             {
                 var mb = c as MonoBehaviour;
-                if (mb != null && !mb.destroyed && mb.enabled && mb.awoken) CallMessage(mb, message, arg);
+                if (mb != null && !mb.destroyed && mb.awoken) CallMessage(mb, message, arg);
             }
         }
 
@@ -324,6 +336,7 @@ namespace UnityEngine
             var co = new Coroutine(owner, routine);
             if (!owner.gameObject.activeInHierarchy || owner.gameObject.isAsset)
             {
+                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.gameObject.name + "' is inactive!");
                 co.done = true;
                 return co;
             }
@@ -345,13 +358,12 @@ namespace UnityEngine
             }
         }
 
-        private static void RunCoroutines(bool endOfFrame)
+        private static void RunCoroutines()
         {
             foreach (Coroutine co in coroutines.ToArray())
             {
                 if (co.done) continue;
                 if (co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) { co.done = true; continue; }
-                if ((co.waitingOn is WaitForEndOfFrame) != endOfFrame) continue;
                 if (IsWaiting(co)) continue;
                 Advance(co);
             }
@@ -360,6 +372,7 @@ namespace UnityEngine
 
         private static bool IsWaiting(Coroutine co)
         {
+            if (co.yieldFrame == Time.frameCount) return true;
             object w = co.waitingOn;
             if (w is WaitForSeconds) return Time.time < co.resumeAt;
             if (w is Coroutine) return !((Coroutine)w).done;
@@ -385,7 +398,11 @@ namespace UnityEngine
                 if (!more)
                 {
                     co.stack.Pop();
-                    if (co.stack.Count == 0) { co.done = true; return; }
+                    if (co.stack.Count == 0)
+                    {
+                        Finish(co);
+                        return;
+                    }
                     continue;
                 }
                 if (co.done) return;
@@ -398,7 +415,18 @@ namespace UnityEngine
                 }
                 if (current is WaitForSeconds) co.resumeAt = Time.time + ((WaitForSeconds)current).seconds;
                 if (current is Coroutine && ((Coroutine)current).done) continue;
+                co.yieldFrame = Time.frameCount;
                 return;
+            }
+        }
+
+        /// <summary>Ends a coroutine; those that wait on it go on at once.</summary>
+        private static void Finish(Coroutine co)
+        {
+            co.done = true;
+            foreach (Coroutine waiter in coroutines.ToArray())
+            {
+                if (!waiter.done && waiter.waitingOn == co) Advance(waiter);
             }
         }
 
@@ -459,8 +487,8 @@ namespace UnityEngine
 
         internal static void RequestScene(int index)
         {
-            if (index < 0 || index >= scenes.Count) throw new ArgumentException("Scene with build index " + index + " is not registered");
-            pendingScene = index;
+            if (index >= 0 && index < scenes.Count) pendingScene = index;
+            else Debug.LogError("Scene with build index " + index + " couldn't be loaded because it is not registered");
         }
 
         internal static void RequestScene(string name)
@@ -469,7 +497,7 @@ namespace UnityEngine
             {
                 if (scenes[i].Key == name) { pendingScene = i; return; }
             }
-            throw new ArgumentException("Scene '" + name + "' is not registered");
+            Debug.LogError("Scene '" + name + "' couldn't be loaded because it is not registered");
         }
 
         internal static string SceneName(int index) { return index >= 0 && index < scenes.Count ? scenes[index].Key : string.Empty; }
@@ -484,7 +512,6 @@ namespace UnityEngine
                 DestroyNow(go);
             }
             coroutines.RemoveAll(c => c.done || c.owner.destroyed);
-            int first = objects.Count;
             activeSceneIndex = index;
             loading++;
             try
@@ -496,6 +523,8 @@ namespace UnityEngine
                 loading--;
             }
             Time.timeSinceLevelLoad = 0f;
+            // Each scene brings its own render settings.
+            RenderSettings.fogDensity = 0.01f;
             foreach (GameObject go in objects.ToArray())
             {
                 if (go.transform.parent == null && !go.destroyed) WakeTree(go);

@@ -38,7 +38,7 @@ namespace UnityEngine
         public static void Destroy(Object obj) { Host.Destroy(obj); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, false, Vector3.zero, Quaternion.identity); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false, Vector3.zero, Quaternion.identity, true); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false, Vector3.zero, Quaternion.identity); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Instantiate(original, null, true, position, rotation); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, true, position, rotation); }
 
@@ -84,12 +84,6 @@ namespace UnityEngine
             {
                 if (t != typeof(Transform) && t != typeof(RectTransform)) AddComponent(t);
             }
-        }
-
-        internal void ReplaceTransform(Transform t)
-        {
-            components[components.IndexOf(ownTransform)] = t;
-            ownTransform = t;
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -229,6 +223,8 @@ namespace UnityEngine
         internal bool done;
         internal object waitingOn;
         internal double resumeAt;
+        /// <summary>The frame of the last yield: a coroutine resumes in a later frame.</summary>
+        internal int yieldFrame;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -245,5 +241,4 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 }

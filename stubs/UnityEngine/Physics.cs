@@ -105,9 +105,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool isTrigger;
-        [SerializeField] private bool m_Enabled = true;
-
-        public bool enabled { get { return m_Enabled; } }
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
         /// <summary>The world-space box around the collider.</summary>
@@ -311,11 +308,7 @@ namespace UnityEngine
             var list = new List<Collider>();
             foreach (GameObject go in Host.SceneObjects())
             {
-                if (!go.activeInHierarchy) continue;
-                foreach (Collider c in go.GetComponents<Collider>())
-                {
-                    if (c.enabled) list.Add(c);
-                }
+                if (go.activeInHierarchy) list.AddRange(go.GetComponents<Collider>());
             }
             return list;
         }
@@ -352,7 +345,9 @@ namespace UnityEngine
                     Collider a = colliders[i], b = colliders[j];
                     if (a.gameObject == b.gameObject) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
-                    if (!trigger && ((bodies[i] == null && bodies[j] == null) || bodies[i] == bodies[j])) continue;
+                    // A pair needs a rigidbody, not the same one; a collision needs one that isn't kinematic.
+                    if (bodies[i] == bodies[j]) continue;
+                    if (!trigger && !Dynamic(bodies[i]) && !Dynamic(bodies[j])) continue;
                     bool overlap;
                     if (spheres[i] && spheres[j]) overlap = (centers[i] - centers[j]).magnitude <= radii[i] + radii[j];
                     else if (spheres[i]) overlap = (boxes[j].ClosestPoint(centers[i]) - centers[i]).magnitude <= radii[i];
@@ -373,6 +368,10 @@ namespace UnityEngine
             touching.Clear();
             foreach (var e in now) touching[e.Key] = e.Value;
         }
+
+        internal static void ResetContacts() { touching.Clear(); }
+
+        private static bool Dynamic(Rigidbody rb) { return rb != null && !rb.isKinematic; }
 
         private static long Key(Collider a, Collider b)
         {

@@ -134,11 +134,10 @@ namespace UnityEngine
 
     internal static class Cloner
     {
-        internal static Object Instantiate(Object original, Transform parent, bool placeInWorld, Vector3 position, Quaternion rotation, bool keepLocal = false)
+        internal static Object Instantiate(Object original, Transform parent, bool placeInWorld, Vector3 position, Quaternion rotation)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-            var go = original as GameObject ?? (original as Component)?.gameObject;
-            if (go == null) return CloneAsset(original);
+            var go = original as GameObject ?? ((Component)original).gameObject;
 
             var map = new Dictionary<Object, Object>();
             var pairs = new List<KeyValuePair<Component, Component>>();
@@ -146,15 +145,11 @@ namespace UnityEngine
             root.name = go.name + "(Clone)";
             foreach (var pair in pairs) Serializer.CopyFields(pair.Key, pair.Value, map);
 
+            root.transform.SetParent(parent, false);
             if (placeInWorld)
             {
-                root.transform.SetParent(parent, false);
                 root.transform.position = position;
                 root.transform.rotation = rotation;
-            }
-            else if (parent != null)
-            {
-                root.transform.SetParent(parent, !keepLocal);
             }
             Host.ActiveChanged(root, root.activeInHierarchy);
             return map[original];
@@ -168,7 +163,6 @@ namespace UnityEngine
             if (!src.activeSelf) dst.SetActive(false);
             map[src] = dst;
             map[src.transform] = dst.transform;
-            dst.transform.CopyLocalFrom(src.transform);
             pairs.Add(new KeyValuePair<Component, Component>(src.transform, dst.transform));
             foreach (Component c in src.components)
             {
@@ -186,16 +180,6 @@ namespace UnityEngine
                 childCopy.transform.ParentRaw(dst.transform);
             }
             return dst;
-        }
-
-        private static Object CloneAsset(Object original)
-        {
-            var mat = original as Material;
-            if (mat != null) return new Material(mat);
-            var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-            Serializer.CopyFields(original, copy, null);
-            copy.name = original.name + "(Clone)";
-            return copy;
         }
     }
 

@@ -110,25 +110,6 @@ namespace UnityEngine
             newParent.children.Add(this);
         }
 
-        internal void CopyLocalFrom(Transform other)
-        {
-            localPosition = other.localPosition;
-            localRotation = other.localRotation;
-            localScale = other.localScale;
-        }
-
-        internal void TakeHierarchyFrom(Transform other)
-        {
-            CopyLocalFrom(other);
-            parentTransform = other.parentTransform;
-            if (parentTransform != null) parentTransform.children[parentTransform.children.IndexOf(other)] = this;
-            foreach (Transform child in other.children)
-            {
-                children.Add(child);
-                child.parentTransform = this;
-            }
-            other.children.Clear();
-        }
     }
 
     public sealed class RectTransform : Transform
