@@ -1,28 +1,37 @@
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.PostProcessing;
 
 /// <summary>
 /// The project's assets, made once per start as Unity loads them: the GameConfig with its
-/// difficulties, shrinking curves, post-processing presets, movement axes and default keys, and
-/// the audio mixer.
+/// difficulties, shrinking curves, post-processing presets, movement axes and default keys, the
+/// audio mixer, the post-processing profile and the professor of the dialogs (as the lab and the
+/// tutorial show him).
 /// </summary>
 public static class Assets
 {
     public static GameConfig config;
     public static AudioMixer mixer;
     public static Sprite[] curveSprites;
+    public static PostProcessingProfile postProcessingProfile;
+    public static DialogActor professor;
+    public static DialogActor tutorialProfessor;
 
     public static void Create()
     {
         config = Kit.Asset<GameConfig>("GameConfig");
         mixer = new AudioMixer { name = "Mixer" };
+        postProcessingProfile = Kit.Asset<PostProcessingProfile>("PostProcessingProfile");
+        // In the lab the professor has an animated avatar and a varying voice; in the tutorial neither.
+        professor = Professor(new RuntimeAnimatorController { name = "ProfessorAvatar" }, 0.1f);
+        tutorialProfessor = Professor(null, 0f);
 
         config.difficulties = new[]
         {
-            Difficulty("Easy", 3, 4, 1.5f, 0.5f, 180f, 20f, 0),
-            Difficulty("Normal", 5, 5, 1f, 1f, 180f, 12f, 0),
-            Difficulty("Hard", 7, 6, 0.8f, 1.5f, 160f, 8f, 0),
-            Difficulty("Custom", 5, 5, 1f, 1f, 180f, 12f, 0)
+            Difficulty("Easy", 3, 4, 1.5f, 0.5f, 180f, 20f),
+            Difficulty("Normal", 5, 5, 1f, 1f, 180f, 12f),
+            Difficulty("Hard", 7, 6, 0.8f, 1.5f, 160f, 8f),
+            Difficulty("Custom", 5, 5, 1f, 1f, 180f, 12f)
         };
         config.customDifficulty = config.difficulties[3];
         config.difficulty = 1;
@@ -73,7 +82,7 @@ public static class Assets
         config.customControls = new KeyMapping[0];
     }
 
-    private static DifficultySetting Difficulty(string description, int gameLength, int startIngredients, float processorSpeed, float shrinkSpeed, float startHeight, float endHeight, int curve)
+    private static DifficultySetting Difficulty(string description, int gameLength, int startIngredients, float processorSpeed, float shrinkSpeed, float startHeight, float endHeight)
     {
         DifficultySetting d = Kit.Asset<DifficultySetting>(description);
         d.description = description;
@@ -83,8 +92,18 @@ public static class Assets
         d.shrinkSpeed = shrinkSpeed;
         d.startHeight = startHeight;
         d.endHeight = endHeight;
-        d.shrinkingCurve = curve;
         return d;
+    }
+
+    private static DialogActor Professor(RuntimeAnimatorController avatar, float randomPitch)
+    {
+        DialogActor professor = Kit.Asset<DialogActor>("Professor");
+        professor.actorName = "Professor";
+        professor.textColor = new Color(0.2f, 0.8f, 1f);
+        professor.voice = Kit.Clip("ProfessorVoice");
+        professor.controller = avatar;
+        professor.randomPitch = randomPitch;
+        return professor;
     }
 
     private static PostProcessingPreset Preset(string name, int antialiasing, int ambientOcclusion, int reflections, bool bloom, bool motionBlur, bool depthOfField)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -69,11 +70,11 @@ public static class Kit
         return t;
     }
 
-    /// <summary>A slider with a TextMeshPro child named "Label".</summary>
-    public static Slider Slider(string name, Transform parent, float min, float max, float value, bool wholeNumbers, UnityAction<float> onChange)
+    /// <summary>A slider with a TextMeshPro child named "Label" (empty unless given).</summary>
+    public static Slider Slider(string name, Transform parent, float min, float max, float value, bool wholeNumbers, UnityAction<float> onChange, string label = "")
     {
         var s = Obj(name, parent, typeof(Slider)).GetComponent<Slider>();
-        Tmp("Label", s.transform, string.Empty);
+        Tmp("Label", s.transform, label);
         s.wholeNumbers = wholeNumbers;
         s.minValue = min;
         s.maxValue = max;
@@ -82,11 +83,12 @@ public static class Kit
         return s;
     }
 
-    /// <summary>A dropdown with a caption Text child named "Label".</summary>
-    public static Dropdown Dropdown(string name, Transform parent, UnityAction<int> onChange)
+    /// <summary>A dropdown with a caption Text child named "Label" and its options.</summary>
+    public static Dropdown Dropdown(string name, Transform parent, UnityAction<int> onChange, params string[] options)
     {
         var d = Obj(name, parent, typeof(Dropdown)).GetComponent<Dropdown>();
         d.captionText = Text("Label", d.transform, string.Empty);
+        d.AddOptions(new List<string>(options));
         if (onChange != null) d.onValueChanged.AddListener(onChange);
         return d;
     }

@@ -1,13 +1,13 @@
-using System.Collections.Generic;
 using System.Reflection;
-using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityStandardAssets.Characters.FirstPerson;
 
 /// <summary>
 /// Parts that the Main and Tutorial scenes share: the player, the HUDs, dialogs, overlays, the
-/// keypad panel, processors and substance prefabs, and the GameController with its overlays.
+/// keypad panel, processors and substance prefabs, and the GameController with its overlays; and
+/// the statistics panel, which the title has too.
 /// </summary>
 public static class MainParts
 {
@@ -108,8 +108,11 @@ public static class MainParts
         return Kit.Obj(name, parent, typeof(Image), typeof(CanvasGroup), typeof(Fade)).GetComponent<Fade>();
     }
 
-    /// <summary>The keypad panel the code processors share; hidden until a keypad is used.</summary>
-    public static KeypadUI KeypadUI(Transform parent)
+    /// <summary>
+    /// The keypad panel the code processors share; hidden until a keypad is used. OK runs confirm,
+    /// or else the panel's Confirm.
+    /// </summary>
+    public static KeypadUI KeypadUI(Transform parent, UnityAction confirm = null)
     {
         GameObject panel = Kit.Obj("KeypadUI", parent, typeof(Image), typeof(KeypadUI));
         var keypad = panel.GetComponent<KeypadUI>();
@@ -121,7 +124,7 @@ public static class MainParts
         }
         Kit.Button("KeyBack", panel.transform, "<", () => keypad.Remove(1));
         Kit.Button("KeyClear", panel.transform, "C", keypad.Clear);
-        Kit.Button("KeyConfirm", panel.transform, "OK", keypad.Confirm);
+        Kit.Button("KeyConfirm", panel.transform, "OK", confirm ?? keypad.Confirm);
         panel.SetActive(false);
         return keypad;
     }
@@ -219,12 +222,11 @@ public static class MainParts
         gc.config = config;
         gc.fpc = fpc;
         gc.processors = processors;
-        gc.hudGameObject = hud != null ? hud.gameObject : null;
+        gc.hudGameObject = hud.gameObject;
 
         Transform menus = Kit.Obj("Menus", null, typeof(Canvas), typeof(CanvasScaler)).transform;
         var cc = Kit.Obj("Config", menus, typeof(ConfigController)).GetComponent<ConfigController>();
         cc.config = config;
-        cc.customDifficulty = config.customDifficulty;
         cc.audioMixer = Assets.mixer;
         cc.firstPersonController = fpc;
         gc.configController = cc;
@@ -233,19 +235,17 @@ public static class MainParts
         Kit.Button("PauseContinue", pause.transform, "Continue", gc.TogglePauseOverlay);
         Kit.Button("PauseMenu", pause.transform, "Menu", gc.ReturnToMenue);
         cc.mouseSensitivitySlider = Kit.Slider("PauseMouseSensitivity", pause.transform, 0.1f, 10f, 2f, false, null);
-        Kit.Toggle("PauseImperial", pause.transform, "Imperial", !config.useMetricUnits, cc.UseImperialUnits);
-        if (hud != null)
-        {
-            hud.ingredientsPauseCounter = Kit.Tmp("IngredientsPauseCount", pause.transform, string.Empty);
-            hud.recipesPauseCounter = Kit.Tmp("RecipesPauseCount", pause.transform, string.Empty);
-        }
+        // ConfigController's Start sets the toggle from the config; its listener is wired here.
+        cc.measurementImperialToggle = Kit.Toggle("PauseImperial", pause.transform, "Imperial", false, cc.UseImperialUnits);
+        hud.ingredientsPauseCounter = Kit.Tmp("IngredientsPauseCount", pause.transform, string.Empty);
+        hud.recipesPauseCounter = Kit.Tmp("RecipesPauseCount", pause.transform, string.Empty);
         gc.pauseOverlay = pause;
 
         gc.gameOverOverlay = EndOverlay("GameOver", menus, gc);
         gc.gameWonOverlay = EndOverlay("GameWon", menus, gc);
         gc.finalSizeLabel = Kit.Tmp("FinalSize", gc.gameWonOverlay.transform, string.Empty);
         gc.gameWonOverlay.SetActive(false);
-        gc.statisticsController = Statistics(menus, config);
+        gc.statisticsController = Statistics("End", menus, config, false);
         gc.fade = Fade(menus, "Fade");
         return gc;
     }
@@ -261,49 +261,68 @@ public static class MainParts
         return t.gameObject;
     }
 
-    /// <summary>An end-of-game statistics panel (hidden): difficulty selector, list with its row prefab, graph with its bar prefab.</summary>
-    public static StatisticsController Statistics(Transform parent, GameConfig config)
+    /// <summary>
+    /// A statistics panel, hidden until shown: difficulty and data selectors, Close (and Clear if
+    /// asked), the list with its row prefab and the graph with its bar prefab. The names of the
+    /// panel and its controls start with prefix + "Statistics".
+    /// </summary>
+    public static StatisticsController Statistics(string prefix, Transform parent, GameConfig config, bool clearButton)
     {
-        GameObject panel = Kit.Panel("EndStatistics", parent);
-        Transform t = panel.transform;
-        var stats = panel.AddComponent<StatisticsController>();
-        stats.config = config;
-        stats.difficulties = config.difficulties;
-        stats.difficultyDropdown = Kit.Dropdown("EndStatisticsDifficulty", t, null);
-        Kit.Dropdown("EndStatisticsData", t, stats.OnDataSelectionChanged).AddOptions(new List<string> { "Tallest", "Smallest", "Fastest", "History" });
-        stats.noDataLabel = Kit.Text("EndStatisticsNoData", t, "No data").gameObject;
+        string name = prefix + "Statistics";
+        GameObject panel = Kit.Panel(name + "Panel", parent);
+        Transform p = panel.transform;
+        var sc = panel.AddComponent<StatisticsController>();
+        sc.config = config;
+        sc.difficulties = config.difficulties;
+        sc.difficultyDropdown = Kit.Dropdown(name + "Difficulty", p, null);
+        Kit.Dropdown(name + "Type", p, sc.OnDataSelectionChanged, "Tallest", "Smallest", "Fastest", "History");
+        if (clearButton) Kit.Button(name + "Clear", p, "Clear", sc.ClearStatistics);
+        Kit.Button(name + "Close", p, "Close", () => panel.SetActive(false));
+        sc.noDataLabel = Kit.Text(name + "NoData", p, "No data").gameObject;
 
-        stats.scrollView = Kit.Obj("EndStatisticsList", t, typeof(ScrollRect)).GetComponent<ScrollRect>();
-        stats.scrollView.viewport = (RectTransform)Kit.Panel("Viewport", stats.scrollView.transform).transform;
-        stats.scrollView.content = (RectTransform)Kit.Panel("Content", stats.scrollView.viewport).transform;
-        GameObject row = Kit.Obj("Entry", null, typeof(RectTransform), typeof(StatisticsListEntry));
-        ((RectTransform)row.transform).sizeDelta = new Vector2(400f, 30f);
-        var entry = row.GetComponent<StatisticsListEntry>();
-        entry.positionLabel = Kit.Tmp("Position", row.transform, string.Empty);
-        entry.difficultyLabel = Kit.Tmp("Difficulty", row.transform, string.Empty);
-        entry.dataLabel = Kit.Tmp("Data", row.transform, string.Empty);
-        entry.normalColor = Color.white;
-        entry.disabledColor = Color.grey;
-        entry.highlightColor = Color.yellow;
-        stats.entryPrefab = Kit.Prefab(row).GetComponent<StatisticsListEntry>();
+        // Sized as laid out: the list scrolls by the row's height, the bars scale to the graph's.
+        sc.scrollView = Kit.Obj(name + "List", p, typeof(ScrollRect)).GetComponent<ScrollRect>();
+        sc.scrollView.viewport = Sized(Kit.Panel("Viewport", sc.scrollView.transform), 400f, 300f);
+        sc.scrollView.content = Sized(Kit.Panel("Content", sc.scrollView.viewport), 400f, 0f);
+        GameObject row = Kit.Panel("Entry", null);
+        Sized(row, 400f, 30f);
+        sc.entryPrefab = row.AddComponent<StatisticsListEntry>();
+        sc.entryPrefab.positionLabel = Kit.Tmp("Position", row.transform, string.Empty);
+        sc.entryPrefab.difficultyLabel = Kit.Tmp("Difficulty", row.transform, string.Empty);
+        sc.entryPrefab.dataLabel = Kit.Tmp("Data", row.transform, string.Empty);
+        sc.entryPrefab.normalColor = Color.white;
+        sc.entryPrefab.disabledColor = Color.gray;
+        sc.entryPrefab.highlightColor = Color.yellow;
+        Kit.Prefab(row);
 
-        GameObject graphGo = Kit.Obj("EndStatisticsGraph", t, typeof(RectTransform), typeof(StatisticsGraph));
-        var graph = graphGo.GetComponent<StatisticsGraph>();
-        graph.graphContainer = (RectTransform)Kit.Panel("Bars", graphGo.transform).transform;
-        graph.maxLabel = Kit.Tmp("GraphMax", graphGo.transform, string.Empty);
-        GameObject bar = Kit.Obj("Bar", null, typeof(RectTransform), typeof(StatisticsGraphBar));
-        var graphBar = bar.GetComponent<StatisticsGraphBar>();
-        graphBar.barImage = Kit.Image("BarImage", bar.transform);
-        graphBar.label = Kit.Tmp("BarLabel", bar.transform, string.Empty);
-        graphBar.normalColor = Color.white;
-        graphBar.disabledColor = Color.grey;
-        graphBar.highlightColor = Color.yellow;
-        graph.barPrefab = Kit.Prefab(bar).GetComponent<StatisticsGraphBar>();
-        stats.graph = graph;
-
-        Kit.Button("EndStatisticsClose", t, "Close", () => panel.SetActive(false));
+        sc.graph = Kit.Panel(name + "Graph", p).AddComponent<StatisticsGraph>();
+        sc.graph.graphContainer = Sized(Kit.Panel("Bars", sc.graph.transform), 400f, 200f);
+        sc.graph.maxLabel = Kit.Tmp("MaxLabel", sc.graph.transform, string.Empty);
+        GameObject bar = Kit.Panel("Bar", null);
+        var b = sc.graph.barPrefab = bar.AddComponent<StatisticsGraphBar>();
+        b.barImage = Kit.Image("BarImage", bar.transform);
+        b.label = Kit.Tmp("BarLabel", bar.transform, string.Empty);
+        b.normalColor = Color.white;
+        b.disabledColor = Color.gray;
+        b.highlightColor = Color.yellow;
+        Kit.Prefab(bar);
         panel.SetActive(false);
-        return stats;
+        return sc;
+    }
+
+    private static RectTransform Sized(GameObject go, float width, float height)
+    {
+        var rt = (RectTransform)go.transform;
+        rt.sizeDelta = new Vector2(width, height);
+        return rt;
+    }
+
+    /// <summary>A dialog asset of one line.</summary>
+    public static Dialog Dialog(string name, DialogActor actor, string text)
+    {
+        Dialog d = Kit.Asset<Dialog>(name);
+        d.lines = new[] { new DialogLine { actor = actor, text = text } };
+        return d;
     }
 
     /// <summary>Sets a private [SerializeField] field, as the inspector does.</summary>

@@ -10,19 +10,16 @@ public static class MainProps
 {
     public static void Build()
     {
-        var interactor = UnityEngine.Object.FindObjectOfType<Interactor>();
-        // Usable props go on the lowest layer the player's Interactor looks at.
-        int layer = 0;
-        while (layer < 31 && (interactor.interactionLayers & (1 << layer)) == 0) layer++;
-        BuildContainers(layer);
-        BuildPhysics(layer);
-        BuildRendering(interactor.gameObject);
+        // Usable props stay on the default layer, which the player's Interactor looks at.
+        BuildContainers();
+        BuildPhysics();
+        BuildRendering(UnityEngine.Object.FindObjectOfType<Interactor>().gameObject);
     }
 
-    private static void BuildContainers(int layer)
+    private static void BuildContainers()
     {
         // A cabinet whose light comes on while it is open.
-        Container cabinet = Usable("Cabinet", new Vector3(20f, 1f, 3f), new Vector3(1f, 2f, 1f), layer, typeof(Animator), typeof(AudioSource), typeof(Container)).GetComponent<Container>();
+        Container cabinet = Usable("Cabinet", new Vector3(20f, 1f, 3f), new Vector3(1f, 2f, 1f), typeof(Animator), typeof(AudioSource), typeof(Container)).GetComponent<Container>();
         cabinet.onOpen = Kit.Clip("Cabinet Open");
         cabinet.onClose = Kit.Clip("Cabinet Close");
         GameObject light = Kit.Obj("Cabinet Light", cabinet.transform, typeof(Light));
@@ -34,10 +31,9 @@ public static class MainProps
         GameObject padlock = Kit.Obj("Padlock", null, typeof(BoxCollider), typeof(Interactable));
         padlock.GetComponent<BoxCollider>().size = Vector3.one * 0.2f;
         padlock.GetComponent<Interactable>().description = "Padlock";
-        padlock.layer = layer;
         Kit.Prefab(padlock);
 
-        GameObject locker = Usable("Locker", new Vector3(20f, 1f, 0f), new Vector3(1f, 2f, 1f), layer, typeof(Animator), typeof(AudioSource), typeof(Container), typeof(Animation), typeof(Lockable));
+        GameObject locker = Usable("Locker", new Vector3(20f, 1f, 0f), new Vector3(1f, 2f, 1f), typeof(Animator), typeof(AudioSource), typeof(Container), typeof(Animation), typeof(Lockable));
         locker.GetComponent<Container>().onOpen = Kit.Clip("Locker Open");
         locker.GetComponent<Container>().onClose = Kit.Clip("Locker Close");
         var unlock = locker.GetComponent<Animation>();
@@ -49,13 +45,13 @@ public static class MainProps
         lockable.localLockPosition = Kit.Obj("Lock Position", locker.transform).transform;
         lockable.localLockPosition.localPosition = new Vector3(-0.6f, 0f, 0f);
 
-        GameObject key = Usable("Lab Key", new Vector3(19.3f, 1f, -1.2f), new Vector3(0.2f, 0.05f, 0.1f), layer, typeof(Rigidbody), typeof(Key));
+        GameObject key = Usable("Lab Key", new Vector3(19.3f, 1f, -1.2f), new Vector3(0.2f, 0.05f, 0.1f), typeof(Rigidbody), typeof(Key));
         key.GetComponent<Interactable>().canBePickedUp = true;
         key.GetComponent<Key>().ID = "lab";
         key.GetComponent<Key>().multiuse = false;
     }
 
-    private static void BuildPhysics(int layer)
+    private static void BuildPhysics()
     {
         // A crate that knocks when hit, and a weight to hit it with (the player can carry it).
         var crate = Kit.Obj("Crate", null, new Vector3(26f, 0.5f, 0f), typeof(BoxCollider), typeof(SoundOnCollision)).GetComponent<SoundOnCollision>();
@@ -66,7 +62,7 @@ public static class MainProps
         crate.lowImpactSounds = new[] { Kit.Clip("Knock") };
         crate.highImpactSounds = new[] { Kit.Clip("Bang") };
 
-        GameObject weight = Usable("Weight", new Vector3(26f, 0.5f, 1.5f), Vector3.one * 0.3f, layer, typeof(Rigidbody));
+        GameObject weight = Usable("Weight", new Vector3(26f, 0.5f, 1.5f), Vector3.one * 0.3f, typeof(Rigidbody));
         weight.GetComponent<Interactable>().canBePickedUp = true;
 
         // A gravel bed that crunches while a body moves through it.
@@ -102,10 +98,7 @@ public static class MainProps
         board.cam.enabled = false;
 
         // Depth of field on the player's camera follows what the player looks at.
-        if (eye.GetComponent<FocusController>() != null) return;
-        var post = eye.GetComponent<PostProcessingBehaviour>();
-        if (post == null) post = eye.AddComponent<PostProcessingBehaviour>();
-        if (post.profile == null) post.profile = Kit.Asset<PostProcessingProfile>("Player Profile");
+        eye.AddComponent<PostProcessingBehaviour>().profile = Assets.postProcessingProfile;
         var focus = eye.AddComponent<FocusController>();
         focus.layerMask = Physics.DefaultRaycastLayers;
         focus.aperture = AnimationCurve.Linear(0.1f, 1.4f, 1.8f, 8f);
@@ -113,13 +106,11 @@ public static class MainProps
     }
 
     /// <summary>An object the player can focus and use: a box collider, an Interactable and the extras.</summary>
-    private static GameObject Usable(string name, Vector3 position, Vector3 size, int layer, params Type[] extras)
+    private static GameObject Usable(string name, Vector3 position, Vector3 size, params Type[] extras)
     {
-        GameObject go = Kit.Obj(name, null, position, typeof(BoxCollider), typeof(Interactable));
-        foreach (Type t in extras) go.AddComponent(t);
-        go.GetComponent<BoxCollider>().size = size;
-        go.GetComponent<Interactable>().description = name;
-        go.layer = layer;
+        GameObject go = Kit.Obj(name, null, position, extras);
+        go.AddComponent<BoxCollider>().size = size;
+        go.AddComponent<Interactable>().description = name;
         return go;
     }
 }

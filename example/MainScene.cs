@@ -40,6 +40,7 @@ public static class MainScene
         Processor heater = MainParts.Processor("Heater", new Vector3(2.5f, 0.5f, 3f), substances, 1, 2, 8f, 2, 2, keypadUI);
         Processor reverterProcessor = MainParts.Processor("Reverter", new Vector3(5f, 0.5f, 0f), substances, 1, 1, 8f, 0, 0, null);
         Processor[] processors = { destillator, mixer, heater };
+        Processor[] machines = { destillator, mixer, heater, reverterProcessor };
         var reverter = reverterProcessor.gameObject.AddComponent<Reverter>();
         reverter.processorList = processors;
         SolutionProcessor solProc = SolutionProcessor(new Vector3(-5f, 0.5f, 0f), solutions);
@@ -71,28 +72,23 @@ public static class MainScene
         for (int i = 0; i < 10; i++) Kit.Obj("HintSpawn" + i, hintSpawns, new Vector3(-4.5f + i, 1.2f, -4f));
 
         // Game flow and its dialogs.
-        GameController gc = MainParts.GameController(config, fpc, hud, new[] { destillator, mixer, heater, reverterProcessor });
-        DialogActor professor = Kit.Asset<DialogActor>("Professor");
-        professor.actorName = "Professor";
-        professor.textColor = new Color(0.2f, 0.8f, 1f);
-        professor.voice = Kit.Clip("ProfessorVoice");
-        professor.controller = new RuntimeAnimatorController { name = "ProfessorAvatar" };
-        professor.randomPitch = 0.1f;
-        gc.startDialog = Dialog("Start", professor, "Oh no, the shrinking potion spilled! Mix the <b>solutions</b> before you get too small.");
-        gc.winDialog = Dialog("Win", professor, "You made it! The growth stops here.");
-        gc.loseDialog = Dialog("Lose", professor, "Too small... the lab is a giant's world now.");
+        GameController gc = MainParts.GameController(config, fpc, hud, machines);
+        DialogActor professor = Assets.professor;
+        gc.startDialog = MainParts.Dialog("Start", professor, "Oh no, the shrinking potion spilled! Mix the <b>solutions</b> before you get too small.");
+        gc.winDialog = MainParts.Dialog("Win", professor, "You made it! The growth stops here.");
+        gc.loseDialog = MainParts.Dialog("Lose", professor, "Too small... the lab is a giant's world now.");
 
         commentary.solutionProcessor = solProc;
         commentary.reverterProcessor = reverterProcessor;
-        commentary.keyDialogs = new[] { Dialog("Key", professor, "That is the solution, bring it to the solution processor!") };
-        commentary.firstProcessHint = Dialog("FirstProcess", professor, "Look around for more ingredients and recipe notes.");
-        commentary.reverterDialog = Dialog("ReverterHint", professor, "Unknown stuff? The reverter can turn it back.");
+        commentary.keyDialogs = new[] { MainParts.Dialog("Key", professor, "That is the solution, bring it to the solution processor!") };
+        commentary.firstProcessHint = MainParts.Dialog("FirstProcess", professor, "Look around for more ingredients and recipe notes.");
+        commentary.reverterDialog = MainParts.Dialog("ReverterHint", professor, "Unknown stuff? The reverter can turn it back.");
         commentary.triggerOnSize = new List<CommentaryController.DialogAtSize>
         {
-            new CommentaryController.DialogAtSize { size = 1.2f, dialog = Dialog("Size120", professor, "You are getting smaller.") },
-            new CommentaryController.DialogAtSize { size = 0.6f, dialog = Dialog("Size60", professor, "Hurry, the table is out of reach soon!") }
+            new CommentaryController.DialogAtSize { size = 1.2f, dialog = MainParts.Dialog("Size120", professor, "You are getting smaller.") },
+            new CommentaryController.DialogAtSize { size = 0.6f, dialog = MainParts.Dialog("Size60", professor, "Hurry, the table is out of reach soon!") }
         };
-        foreach (Processor p in new[] { destillator, mixer, heater, reverterProcessor })
+        foreach (Processor p in machines)
         {
             p.onProcessStart.AddListener(r => commentary.OnStartProcess());
         }
@@ -121,12 +117,5 @@ public static class MainScene
         for (int i = 0; i < solutions.Length; i++) sp.fluidMeshes[i] = Kit.Obj("SolutionFluid" + i, go.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
         sp.solutionMesh = Kit.Obj("SolutionDone", go.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
         return sp;
-    }
-
-    private static Dialog Dialog(string name, DialogActor actor, string text)
-    {
-        Dialog d = Kit.Asset<Dialog>(name);
-        d.lines = new[] { new DialogLine { actor = actor, text = text } };
-        return d;
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,8 +14,7 @@ public static class SandboxOverlay
         var hud = Object.FindObjectOfType<ShrinkingHud>();
 
         // Sits beside the pause overlay; GameController.Awake hides it and Escape opens it in sandbox mode.
-        Transform parent = gc.pauseOverlay ? gc.pauseOverlay.transform.parent : null;
-        GameObject overlay = Kit.Obj("SandboxOverlay", parent, typeof(RectTransform), typeof(SandboxController));
+        GameObject overlay = Kit.Obj("SandboxOverlay", gc.pauseOverlay.transform.parent, typeof(RectTransform), typeof(SandboxController));
         Transform t = overlay.transform;
         gc.sandboxOverlay = overlay;
 
@@ -41,24 +39,19 @@ public static class SandboxOverlay
         sc.imperialToggle.group = units;
 
         // Start sets these from the config and joins them to ConfigController.
-        sc.bgmVolumeSlider = Kit.Slider("SandboxMusicVolume", t, -80f, 0f, 0f, false, null);
-        sc.sfxVolumeSlider = Kit.Slider("SandboxSfxVolume", t, -80f, 0f, 0f, false, null);
-        sc.mouseSensitivitySlider = Kit.Slider("SandboxMouseSensitivity", t, 0.1f, 10f, 2f, false, null);
-        Label(sc.bgmVolumeSlider).text = "Music Volume";
-        Label(sc.sfxVolumeSlider).text = "Sound Volume";
-        Label(sc.mouseSensitivitySlider).text = "Mouse Sensitivity";
+        sc.bgmVolumeSlider = Kit.Slider("SandboxMusicVolume", t, -80f, 0f, 0f, false, null, "Music Volume");
+        sc.sfxVolumeSlider = Kit.Slider("SandboxSfxVolume", t, -80f, 0f, 0f, false, null, "Sound Volume");
+        sc.mouseSensitivitySlider = Kit.Slider("SandboxMouseSensitivity", t, 0.1f, 10f, 2f, false, null, "Mouse Sensitivity");
 
         sc.warningMarker = hud.warningMarker.GetComponent<RawImage>();
         sc.sandboxWarningMarkerColor = new Color(0.2f, 0.6f, 1f, 0.5f);
 
         sc.curveSprites = Assets.curveSprites;
         sc.curveImage = Kit.Image("SandboxCurveImage", t);
-        sc.curveDropdown = Kit.Dropdown("SandboxCurve", t, null);
-        var curveNames = new List<string>();
-        foreach (Sprite s in Assets.curveSprites) curveNames.Add(s.name);
-        sc.curveDropdown.AddOptions(curveNames);
-        sc.modeDropdown = Kit.Dropdown("SandboxMode", t, null);
-        sc.modeDropdown.AddOptions(new List<string> { "Normal", "Reverse", "Loop" });
+        var curveNames = new string[Assets.curveSprites.Length];
+        for (int i = 0; i < curveNames.Length; i++) curveNames[i] = Assets.curveSprites[i].name;
+        sc.curveDropdown = Kit.Dropdown("SandboxCurve", t, null, curveNames);
+        sc.modeDropdown = Kit.Dropdown("SandboxMode", t, null, "Normal", "Reverse", "Loop");
 
         Kit.Button("SandboxContinue", t, "Continue", gc.TogglePauseOverlay);
         Kit.Button("SandboxMenu", t, "Menu", gc.ReturnToMenue);

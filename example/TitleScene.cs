@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.PostProcessing;
 using UnityEngine.UI;
 
 /// <summary>
@@ -54,7 +52,6 @@ public static class TitleScene
         menu.shrinkingSpeedSlider = Kit.Slider("ShrinkingSpeed", difficulty, 1f, 30f, 1f, true, menu.shrinkFactorChanged);
         menu.startHeightSlider = Kit.Slider("StartHeight", difficulty, 10f, 25f, 10f, true, menu.startHeightChanged);
         menu.endHeightSlider = Kit.Slider("EndHeight", difficulty, 0f, 10f, 0f, false, menu.endHeightChanged);
-        cc.customSliders = new[] { menu.gameLengthSlider, menu.startIngredientSlider, menu.processorSpeedSlider, menu.shrinkingSpeedSlider, menu.startHeightSlider, menu.endHeightSlider };
 
         // Shrinking curve: the button opens the curve panel, picking a curve closes it.
         menu.curveLabel = Kit.Text("CurveLabel", difficulty, "Shrinking Curve").gameObject;
@@ -78,16 +75,16 @@ public static class TitleScene
         // Display
         menu.resolutionDropdown = Kit.Dropdown("Resolution", settings, menu.SetResolution);
         menu.rateDropdown = Kit.Dropdown("RefreshRate", settings, menu.SetRefreshRate);
-        menu.qualityDropdown = Options(Kit.Dropdown("Quality", settings, menu.SetQuality), QualitySettings.names);
+        menu.qualityDropdown = Kit.Dropdown("Quality", settings, menu.SetQuality, QualitySettings.names);
         menu.fullScreenToggle = Kit.Toggle("Fullscreen", settings, "Fullscreen", false, null);
 
         // Post-processing: the controller fills the preset dropdown and wires the controls itself.
         post.config = config;
-        post.profile = Kit.Asset<PostProcessingProfile>("PostProcessingProfile");
+        post.profile = Assets.postProcessingProfile;
         post.qualityDropdown = Kit.Dropdown("PostProcessing", settings, null);
-        post.antialiasingDropdown = Options(Kit.Dropdown("Antialiasing", settings, null), "Off", "SMAA", "FXAA", "SMAA High");
-        post.ambientOcclusionDropdown = Options(Kit.Dropdown("AmbientOcclusion", settings, null), "Off", "Low", "Medium", "High");
-        post.reflectionsDropdown = Options(Kit.Dropdown("Reflections", settings, null), "Off", "Low", "High");
+        post.antialiasingDropdown = Kit.Dropdown("Antialiasing", settings, null, "Off", "SMAA", "FXAA", "SMAA High");
+        post.ambientOcclusionDropdown = Kit.Dropdown("AmbientOcclusion", settings, null, "Off", "Low", "Medium", "High");
+        post.reflectionsDropdown = Kit.Dropdown("Reflections", settings, null, "Off", "Low", "High");
         post.bloomToggle = Kit.Toggle("Bloom", settings, "Bloom", false, null);
         post.motionBlurToggle = Kit.Toggle("MotionBlur", settings, "Motion Blur", false, null);
         post.depthOfFieldToggle = Kit.Toggle("DepthOfField", settings, "Depth of Field", false, null);
@@ -95,10 +92,9 @@ public static class TitleScene
         // Audio, mouse and game options: ConfigController's Start sets them and adds its listeners;
         // only the imperial toggle is wired here.
         cc.config = config;
-        cc.customDifficulty = config.customDifficulty;
         cc.audioMixer = Assets.mixer;
-        cc.bgmVolumeSlider = menu.musicSlider = Kit.Slider("MusicVolume", settings, -80f, 0f, 0f, false, null);
-        cc.sfxVolumeSlider = menu.soundFXSlider = Kit.Slider("SfxVolume", settings, -80f, 0f, 0f, false, null);
+        cc.bgmVolumeSlider = Kit.Slider("MusicVolume", settings, -80f, 0f, 0f, false, null);
+        cc.sfxVolumeSlider = Kit.Slider("SfxVolume", settings, -80f, 0f, 0f, false, null);
         cc.mouseSensitivitySlider = Kit.Slider("MouseSensitivity", settings, 0.1f, 10f, 2f, false, null);
         cc.mouseInvertYToggle = Kit.Toggle("InvertY", settings, "Invert Y", false, null);
         cc.showDialogsToggle = Kit.Toggle("ShowDialogs", settings, "Show Dialogs", true, null);
@@ -107,9 +103,9 @@ public static class TitleScene
         cc.postFxToggle = Kit.Toggle("PostFX", settings, "Post FX", true, null);
         cc.sandboxModeToggle = Kit.Toggle("Sandbox", settings, "Sandbox Mode", false, null);
         ToggleGroup units = Kit.Obj("Units", settings, typeof(ToggleGroup)).GetComponent<ToggleGroup>();
-        cc.measurementMetricToggle = menu.metricToggle = Kit.Toggle("Metric", units.transform, "Metric", true, null);
+        cc.measurementMetricToggle = Kit.Toggle("Metric", units.transform, "Metric", true, null);
         cc.measurementImperialToggle = Kit.Toggle("Imperial", units.transform, "Imperial", false, cc.UseImperialUnits);
-        menu.metricToggle.group = units;
+        cc.measurementMetricToggle.group = units;
         cc.measurementImperialToggle.group = units;
 
         // Controls panel: MainMenue's Awake labels the buttons and hides it.
@@ -136,62 +132,6 @@ public static class TitleScene
         csc.interactionUseCarryButton = Kit.Button("CombinedUse", k, string.Empty, null);
         csc.interactionRotateObjectButton = Kit.Button("RotateObject", k, string.Empty, null);
 
-        BuildStatistics(canvas.transform, menu, config);
-    }
-
-    /// <summary>The statistics panel, hidden until ShowStatistics: selectors, list, graph and their row and bar prefabs.</summary>
-    private static void BuildStatistics(Transform parent, MainMenue menu, GameConfig config)
-    {
-        GameObject panel = Kit.Panel("StatisticsPanel", parent);
-        Transform p = panel.transform;
-        var sc = panel.AddComponent<StatisticsController>();
-        menu.statisticsController = sc;
-        sc.config = config;
-        sc.difficulties = config.difficulties;
-        sc.difficultyDropdown = Kit.Dropdown("StatisticsDifficulty", p, null);
-        Options(Kit.Dropdown("StatisticsType", p, sc.OnDataSelectionChanged), "Tallest", "Smallest", "Fastest", "History");
-        Kit.Button("ClearStatistics", p, "Clear", sc.ClearStatistics);
-        Kit.Button("CloseStatistics", p, "Close", () => panel.SetActive(false));
-        sc.noDataLabel = Kit.Text("NoData", p, "No data").gameObject;
-
-        sc.scrollView = Kit.Obj("StatisticsList", p, typeof(ScrollRect)).GetComponent<ScrollRect>();
-        sc.scrollView.viewport = Sized(Kit.Panel("Viewport", sc.scrollView.transform), 400f, 300f);
-        sc.scrollView.content = Sized(Kit.Panel("Content", sc.scrollView.viewport), 400f, 0f);
-        GameObject row = Kit.Panel("Entry", null);
-        Sized(row, 400f, 30f);
-        sc.entryPrefab = row.AddComponent<StatisticsListEntry>();
-        sc.entryPrefab.positionLabel = Kit.Tmp("EntryPosition", row.transform, string.Empty);
-        sc.entryPrefab.difficultyLabel = Kit.Tmp("EntryDifficulty", row.transform, string.Empty);
-        sc.entryPrefab.dataLabel = Kit.Tmp("EntryValue", row.transform, string.Empty);
-        sc.entryPrefab.normalColor = Color.white;
-        sc.entryPrefab.disabledColor = Color.gray;
-        sc.entryPrefab.highlightColor = Color.yellow;
-        Kit.Prefab(row);
-
-        sc.graph = Kit.Panel("Graph", p).AddComponent<StatisticsGraph>();
-        sc.graph.graphContainer = Sized(Kit.Panel("Bars", sc.graph.transform), 400f, 200f);
-        sc.graph.maxLabel = Kit.Tmp("MaxLabel", sc.graph.transform, string.Empty);
-        GameObject bar = Kit.Panel("Bar", null);
-        var b = sc.graph.barPrefab = bar.AddComponent<StatisticsGraphBar>();
-        b.barImage = Kit.Image("BarImage", bar.transform);
-        b.label = Kit.Tmp("BarLabel", bar.transform, string.Empty);
-        b.normalColor = Color.white;
-        b.disabledColor = Color.gray;
-        b.highlightColor = Color.yellow;
-        Kit.Prefab(bar);
-        panel.SetActive(false);
-    }
-
-    private static Dropdown Options(Dropdown dropdown, params string[] options)
-    {
-        dropdown.AddOptions(new List<string>(options));
-        return dropdown;
-    }
-
-    private static RectTransform Sized(GameObject go, float width, float height)
-    {
-        var rt = (RectTransform)go.transform;
-        rt.sizeDelta = new Vector2(width, height);
-        return rt;
+        menu.statisticsController = MainParts.Statistics(string.Empty, canvas.transform, config, true);
     }
 }

@@ -18,10 +18,7 @@ public static class TutorialScene
         fpc.GetComponent<Shrinking>().shrinkRate = 0f;
         HudController hud = MainParts.Hud();
         DialogController dialogs = MainParts.Dialogs();
-        DialogActor professor = Kit.Asset<DialogActor>("Professor");
-        professor.actorName = "Professor";
-        professor.textColor = new Color(0.2f, 0.8f, 1f);
-        professor.voice = Kit.Clip("ProfessorVoice");
+        DialogActor professor = Assets.tutorialProfessor;
 
         // The substances: one flask prefab; the sample on the table is an instance of it.
         IngredientConfig sample = Ingredient("Water Sample", new Color(0.3f, 0.5f, 0.9f));
@@ -36,7 +33,10 @@ public static class TutorialScene
         // The lab: each machine takes one fixed recipe. The faucet runs at once with no input or
         // output: a timed run would finish during the destillator's and end that step early.
         Transform canvas = Kit.Obj("TutorialCanvas", null, typeof(Canvas)).transform;
-        KeypadUI keypadUI = MainParts.KeypadUI(canvas);
+        // Here the panel's OK closes it and lets the tutorial check the code.
+        TutorialController tutorial = null;
+        KeypadUI keypadUI = null;
+        keypadUI = MainParts.KeypadUI(canvas, () => { keypadUI.Hide(); tutorial.KeypadConfirm(); });
         Processor destillator = Station("Destillator", new Vector3(-1.5f, 0.5f, 1f), substances, 1, 0, new Recipe(Inputs(sample), 3f, distilled), null);
         Processor faucet = Station("Faucet", new Vector3(-3f, 0.5f, 1f), substances, 0, 0, new Recipe(Inputs(), 0f, new List<IngredientConfig>()), null);
         Processor bioreactor = Station("Bioreactor", new Vector3(0f, 0.5f, 1f), substances, 1, 4, new Recipe(Inputs(distilled), 3f, "7283", culture), keypadUI);
@@ -45,7 +45,7 @@ public static class TutorialScene
 
         GameController gc = MainParts.GameController(config, fpc, hud, processors);
 
-        var tutorial = Kit.Obj("TutorialController", null, typeof(TutorialController)).GetComponent<TutorialController>();
+        tutorial = Kit.Obj("TutorialController", null, typeof(TutorialController)).GetComponent<TutorialController>();
         tutorial.dialogController = dialogs;
         tutorial.fade = gc.fade;
         tutorial.destillator = destillator.GetComponent<Interactable>();
@@ -81,8 +81,8 @@ public static class TutorialScene
             "The clipboard lists the recipes and codes."
         };
         tutorial.dialogs = new Dialog[lines.Length];
-        for (int i = 0; i < lines.Length; i++) tutorial.dialogs[i] = Dialog("Tutorial" + i, professor, lines[i]);
-        tutorial.wrongCodeDialog = Dialog("WrongCode", professor, "That code is wrong. Try again: 7283.");
+        for (int i = 0; i < lines.Length; i++) tutorial.dialogs[i] = MainParts.Dialog("Tutorial" + i, professor, lines[i]);
+        tutorial.wrongCodeDialog = MainParts.Dialog("WrongCode", professor, "That code is wrong. Try again: 7283.");
 
         // What the inspector wires to the controller.
         first.GetComponent<Interactable>().onPickUp.AddListener((i, x) => tutorial.PickUpFirstIngridient());
@@ -94,11 +94,6 @@ public static class TutorialScene
             p.onProcessStart.AddListener(r => tutorial.OnProcesStart());
             p.onProcessFinish.AddListener(tutorial.OnProcessFinish);
         }
-        // Here the panel's OK closes it and lets the tutorial check the code.
-        Button confirm = keypadUI.transform.Find("KeyConfirm").GetComponent<Button>();
-        confirm.onClick.RemoveAllListeners();
-        confirm.onClick.AddListener(keypadUI.Hide);
-        confirm.onClick.AddListener(tutorial.KeypadConfirm);
         Kit.Button("SkipTutorial", canvas, "Skip Tutorial", tutorial.StartMainGame);
     }
 
@@ -129,12 +124,5 @@ public static class TutorialScene
     private static GameObject Pointer(string name, Transform target)
     {
         return Kit.Obj(name, null, target.position + Vector3.up, typeof(MeshRenderer));
-    }
-
-    private static Dialog Dialog(string name, DialogActor actor, string text)
-    {
-        Dialog d = Kit.Asset<Dialog>(name);
-        d.lines = new[] { new DialogLine { actor = actor, text = text } };
-        return d;
     }
 }

@@ -359,7 +359,7 @@ public class MainSceneTests : GameTest
         Assert.Null(GameObject.Find("GameOverOverlay"));
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(0f, shrinking.shrinkRate);
-        Run("key Escape", "click GameOverStatistics", "set EndStatisticsData 3");
+        Run("key Escape", "click GameOverStatistics", "set EndStatisticsType 3");
         Assert.Contains("Difficulty: Custom", Screen());
         Assert.Contains("Data: " + RulerHelper.ToMetric(play.Size, true), Screen());
 

@@ -230,13 +230,13 @@ public class TitleSceneTests : GameTest
         Assert.Equal(new[] { "1.", "2.", "3.", "4.", "5." }, entries().Select(e => e.positionLabel.text));
         Assert.Equal(4, marked());
         Assert.Equal(Color.gray, entries()[3].dataLabel.color);
-        Assert.Equal(5, Find<StatisticsGraph>("Graph").graphContainer.GetComponentsInChildren<StatisticsGraphBar>().Length);
+        Assert.Equal(5, Find<StatisticsGraph>("StatisticsGraph").graphContainer.GetComponentsInChildren<StatisticsGraphBar>().Length);
         Run("hover Bar(Clone)");
         Assert.Equal("150.00 cm", Label("BarLabel"));
         Run("hover none");
         Assert.Equal("140.00 cm", Label("BarLabel"));
 
-        Run("click ClearStatistics");
+        Run("click StatisticsClear");
         Assert.Empty(new DataService().GetHistory(-1, 10));
     }
 
