@@ -8,8 +8,8 @@ using UnityEngine.UI;
 using UnityStandardAssets.Characters.FirstPerson;
 
 /// <summary>
-/// The commands the example reads, one per line: wait, key, hold, release, click, set, hover, goto
-/// and screen ('#' starts a comment).
+/// The commands the example reads, one per line: wait, key, hold, release, click, set, hover, goto,
+/// mouse and screen ('#' starts a comment).
 /// </summary>
 public static class Commands
 {
@@ -77,6 +77,17 @@ public static class Commands
                 FirstPersonController player = Player();
                 GoTo(player, GameObject.Find(arg) ?? Described(player, arg) ?? throw new ArgumentException("Nothing named " + arg));
                 Host.Frame();
+                break;
+            case "mouse":
+                string[] delta = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                if (delta.Length != 2) throw new ArgumentException("mouse takes DX DY");
+                float dx = float.Parse(delta[0], CultureInfo.InvariantCulture);
+                float dy = float.Parse(delta[1], CultureInfo.InvariantCulture);
+                Host.SetAxis("Mouse X", dx);
+                Host.SetAxis("Mouse Y", dy);
+                Host.Frame();
+                Host.SetAxis("Mouse X", 0f);
+                Host.SetAxis("Mouse Y", 0f);
                 break;
             case "screen":
                 Screen();

@@ -56,16 +56,17 @@ public static class MainParts
     }
 
     /// <summary>
-    /// The HUD canvas: focus widget with label and action texts, reticle and mouse icons, carry
-    /// text, and the ingredient and recipe counters (Fade + CanvasGroup). The GameController
-    /// builder adds the pause-menu counters.
+    /// The HUD canvas: focus widget with label and action texts, reticle (in Crosshair) and mouse
+    /// icons, carry text, and the ingredient and recipe counters (Fade + CanvasGroup). The
+    /// GameController builder adds the pause-menu counters and sets Crosshair as the reticle.
     /// </summary>
     public static HudController Hud()
     {
         GameObject canvas = Kit.Obj("HUD", null, typeof(Canvas), typeof(HudController));
         Transform t = canvas.transform;
         var hud = canvas.GetComponent<HudController>();
-        hud.reticleIcon = Kit.Image("Reticle", t);
+        // The Reticle setting switches Crosshair; the HUD switches the icon in it by focus.
+        hud.reticleIcon = Kit.Image("Reticle", Kit.Obj("Crosshair", t).transform);
         hud.focusWidget = (RectTransform)Kit.Panel("FocusWidget", t).transform;
         hud.focusText = Kit.Text("FocusText", hud.focusWidget, string.Empty);
         hud.mouseIcon = Kit.Image("MouseIcon", hud.focusWidget);
@@ -229,6 +230,7 @@ public static class MainParts
         cc.config = config;
         cc.audioMixer = Assets.mixer;
         cc.firstPersonController = fpc;
+        cc.reticle = hud.reticleIcon.transform.parent.gameObject;
         gc.configController = cc;
 
         GameObject pause = Kit.Panel("PauseOverlay", menus);

@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityStandardAssets.Characters.FirstPerson;
 
 /// <summary>
 /// Builds the Main scene as Unity would load it: the player and HUDs, the lab (processors with
-/// keypads, reverter, solution processor), the ScienceController with its ingredient assets and
-/// spawn points, the GameController with its overlays, and the dialogs with their commentary.
+/// keypads, reverter, solution processor), the ScienceController with its ingredient assets,
+/// spawn points and recipe board, the GameController with its overlays, and the dialogs with
+/// their commentary.
 /// </summary>
 public static class MainScene
 {
@@ -70,6 +72,18 @@ public static class MainScene
         for (int i = 0; i < 6; i++) Kit.Obj("IngredientSpawn" + i, spawns, new Vector3(-2.5f + i, 0.2f, -2f));
         Transform hintSpawns = Kit.Obj("HintSpawns", scienceGo.transform).transform;
         for (int i = 0; i < 10; i++) Kit.Obj("HintSpawn" + i, hintSpawns, new Vector3(-4.5f + i, 1.2f, -4f));
+
+        // The lab's recipe board: its three hint texts get recipes before any note spawns.
+        Transform board = Kit.Obj("RecipeBoard", null, new Vector3(0f, 1.8f, -5.5f), typeof(Canvas)).transform;
+        board.localScale = Vector3.one * 0.003f;
+        science.hintTexts = new List<Text>();
+        for (int i = 0; i < 3; i++)
+        {
+            Text text = Kit.Text("hint_text", board, string.Empty);
+            text.rectTransform.sizeDelta = new Vector2(300f, 60f);
+            text.rectTransform.localPosition = new Vector3(0f, 80f - 80f * i, 0f);
+            science.hintTexts.Add(text);
+        }
 
         // Game flow and its dialogs.
         GameController gc = MainParts.GameController(config, fpc, hud, machines);

@@ -98,25 +98,25 @@ public class MainSceneTests : GameTest
         Assert.Equal(science.solutions.Length + easy.gameLength / 3, start.Count);
         Assert.Equal(start.OrderBy(c => c.name), Loose().Select(i => i.GetConfig()).OrderBy(c => c.name));
 
+        // The lab's board holds three recipes, so on Easy no note spawns.
         var hints = Host.SceneObjects().Where(g => g.name == "hint_text").Select(g => g.GetComponent<Text>().text);
         Assert.Equal(recipes.Select(r => r.ToHintString(false)).OrderBy(s => s), hints.OrderBy(s => s));
+        Assert.Null(GameObject.Find("Note(Clone)"));
 
         // Counters start at 0 and stay hidden; the pause menu shows them.
         Assert.Null(GameObject.Find("IngredientsCounter"));
         Assert.Null(GameObject.Find("RecipesCounter"));
         Run("key Escape");
         Assert.Contains("IngredientsPauseCount: 0/" + start.Count, Screen());
-        Assert.Contains("RecipesPauseCount: 0/" + recipes.Count, Screen());
+        Assert.Contains("RecipesPauseCount: 0/0", Screen());
     }
 
     /// <summary>Moves the mouse sideways for one frame and returns how far the view turned.</summary>
-    private static float Turn(float mouse)
+    private float Turn(float mouse)
     {
         Transform player = GameObject.Find("Player").transform;
         float yaw = player.eulerAngles.y;
-        Host.SetAxis("Mouse X", mouse);
-        Host.Frame();
-        Host.SetAxis("Mouse X", 0f);
+        Run("mouse " + mouse + " 0");
         return Mathf.DeltaAngle(yaw, player.eulerAngles.y);
     }
 
@@ -156,7 +156,7 @@ public class MainSceneTests : GameTest
     [Fact]
     public void FocusCarryRotateDropAndCounters()
     {
-        Play(0);
+        Play(1);
         var interactor = Object.FindObjectOfType<Interactor>();
         Ingredient sample = Loose()[0];
         sample.name = "Sample";
@@ -191,10 +191,13 @@ public class MainSceneTests : GameTest
         Assert.Null(GameObject.Find("CarryText"));
         Run("goto Sample", "wait 0.1", "hold Mouse1", "release Mouse1");
         Assert.Contains("IngredientsCounterNumber: 1/", Screen());
-        GameObject.Find("Note(Clone)").name = "Hint";
+        // On Normal two notes hold the recipes the board can't.
+        GameObject[] notes = Host.SceneObjects().Where(g => g.name == "Note(Clone)").ToArray();
+        Assert.Equal(2, notes.Length);
+        notes[0].name = "Hint";
         Run("goto Hint", "wait 0.1", "hold Mouse1");
         Assert.Equal("Note", interactor.GetCarrying().description);
-        Assert.Contains("RecipesCounterNumber: 1/" + science.GetStartRecipesCount(), Screen());
+        Assert.Contains("RecipesCounterNumber: 1/2", Screen());
         Run("wait 1.2");
         Assert.Null(GameObject.Find("IngredientsCounter"));
     }

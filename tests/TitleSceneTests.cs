@@ -172,6 +172,13 @@ public class TitleSceneTests : GameTest
         Assert.Equal(new[] { -20f, -40f, 5f }, new[] { saved.bgmVolume, saved.sfxVolume, saved.mouseSensitivity });
         Assert.True(saved.mouseInvertY && !saved.showDialog && !saved.headBopping && saved.showReticle);
         Assert.True(!saved.useMetricUnits && !saved.doPostFX && saved.sandboxMode);
+
+        // In the level, Reticle on shows the HUD's crosshair; off hides it, whatever the HUD does to its icon.
+        Run("set Tutorial off", "click Play", "wait 2");
+        Assert.NotNull(GameObject.Find("Crosshair"));
+        Run("key Escape", "click SandboxMenu", "click Settings", "set Reticle off", "click Back", "click Play", "wait 2");
+        Assert.Null(GameObject.Find("Crosshair"));
+        Assert.Null(GameObject.Find("Reticle"));
     }
 
     [Fact]
