@@ -6,8 +6,8 @@ using UnityStandardAssets.Characters.FirstPerson;
 
 /// <summary>
 /// Parts that the Main and Tutorial scenes share: the player, the HUDs, dialogs, overlays, the
-/// keypad panel, processors and substance prefabs, and the GameController with its overlays; and
-/// the statistics panel, which the title has too.
+/// keypad panel, processors, ingredient assets and substance prefabs, and the GameController with
+/// its overlays; and the statistics panel, which the title has too.
 /// </summary>
 public static class MainParts
 {
@@ -179,6 +179,15 @@ public static class MainParts
             keypad.buttonSounds = new[] { Kit.Clip("Beep") };
         }
         return processor;
+    }
+
+    /// <summary>An ingredient asset of that name and fluid colour.</summary>
+    public static IngredientConfig Ingredient(string name, Color color)
+    {
+        IngredientConfig ic = Kit.Asset<IngredientConfig>(name);
+        ic.ingredientName = name;
+        ic.color = color;
+        return ic;
     }
 
     /// <summary>

@@ -115,10 +115,7 @@ public static class MainScene
 
     private static IngredientConfig Ingredient(string name, int index)
     {
-        IngredientConfig ic = Kit.Asset<IngredientConfig>(name);
-        ic.ingredientName = name;
-        ic.color = new Color(index * 37 % 100 / 100f, index * 59 % 100 / 100f, index * 83 % 100 / 100f);
-        return ic;
+        return MainParts.Ingredient(name, new Color(index * 37 % 100 / 100f, index * 59 % 100 / 100f, index * 83 % 100 / 100f));
     }
 
     private static SolutionProcessor SolutionProcessor(Vector3 position, IngredientConfig[] solutions)

@@ -21,10 +21,10 @@ public static class TutorialScene
         DialogActor professor = Assets.tutorialProfessor;
 
         // The substances: one flask prefab; the sample on the table is an instance of it.
-        IngredientConfig sample = Ingredient("Water Sample", new Color(0.3f, 0.5f, 0.9f));
-        IngredientConfig distilled = Ingredient("Distilled Water", new Color(0.8f, 0.9f, 1f));
-        IngredientConfig culture = Ingredient("Draconium Culture", new Color(0.4f, 0.9f, 0.3f));
-        IngredientConfig draconium = Ingredient("Draconium", new Color(0.9f, 0.2f, 0.6f));
+        IngredientConfig sample = MainParts.Ingredient("Water Sample", new Color(0.3f, 0.5f, 0.9f));
+        IngredientConfig distilled = MainParts.Ingredient("Distilled Water", new Color(0.8f, 0.9f, 1f));
+        IngredientConfig culture = MainParts.Ingredient("Draconium Culture", new Color(0.4f, 0.9f, 0.3f));
+        IngredientConfig draconium = MainParts.Ingredient("Draconium", new Color(0.9f, 0.2f, 0.6f));
         GameObject flask = MainParts.Substance("Flask", "FlaskMesh", sample);
         GameObject[] substances = { flask };
         GameObject first = Object.Instantiate(flask, new Vector3(-1.5f, 0.5f, -0.5f), Quaternion.identity);
@@ -110,14 +110,6 @@ public static class TutorialScene
     private static List<IngredientConfig> Inputs(params IngredientConfig[] configs)
     {
         return new List<IngredientConfig>(configs);
-    }
-
-    private static IngredientConfig Ingredient(string name, Color color)
-    {
-        IngredientConfig ic = Kit.Asset<IngredientConfig>(name);
-        ic.ingredientName = name;
-        ic.color = color;
-        return ic;
     }
 
     /// <summary>A marker floating above its target.</summary>
