@@ -16,7 +16,7 @@ public class CommentaryController : MonoBehaviour {
     
     private DialogController dialogController;
     private int foundKeys;
-    private List<IngredientConfig> neededKeys;
+    private List<IngredientConfig> neededKeys = new List<IngredientConfig>();
     private bool playedProcessHint;
     private bool playedReverterDialog;
     private ScienceController scienceController;

@@ -12,6 +12,7 @@ public class ControlSettingsController : MonoBehaviour {
     /// At most one rebind listens at a time. Starting a new one stops the previous.
     /// </summary>
     Coroutine listenForKeyCoroutine;
+    string listeningInputName;
 
     // Buttons for movement controls
     public Button moveForwardButton;
@@ -70,6 +71,9 @@ public class ControlSettingsController : MonoBehaviour {
     public void Apply() {
         if (listenForKeyCoroutine != null) {
             StopCoroutine(listenForKeyCoroutine);
+            // The stopped rebind gives its button back with the key it had.
+            buttonMap[listeningInputName].enabled = true;
+            SetButtonLabel(buttonMap[listeningInputName], CustomInput.GetKeyCode(listeningInputName));
         }
     }
 
@@ -83,7 +87,10 @@ public class ControlSettingsController : MonoBehaviour {
         button.onClick.AddListener(() => {
             if (listenForKeyCoroutine != null) {
                 StopCoroutine(listenForKeyCoroutine);
+                buttonMap[listeningInputName].enabled = true;
+                SetButtonLabel(buttonMap[listeningInputName], CustomInput.GetKeyCode(listeningInputName));
             }
+            listeningInputName = inputName;
             listenForKeyCoroutine = StartCoroutine(RebindKey(button, inputName));
         });
         SetButtonLabel(button, CustomInput.GetKeyCode(inputName));

@@ -121,7 +121,8 @@ public class DialogController : MonoBehaviour
 
                 // Lines with no actor keep the colour, voice and pitch of the last line that had
                 // one.
-                textElement.color = line.actor.textColor;
+                if (textElement)
+                    textElement.color = line.actor.textColor;
                 audioSource.clip = line.actor.voice;
                 randomPitch = line.actor.randomPitch;
             }
@@ -136,8 +137,8 @@ public class DialogController : MonoBehaviour
             yield return ProcessText(line.text, unskippableLine);
 
             // Lines with a short wait that were skipped still get a quarter-second pause that
-            // cannot itself be skipped.
-            if (!line.unskippable && skip && line.waitBeforeNext < .25f) {
+            // cannot itself be skipped; a line that waits until skipped waits for a new skip.
+            if (!line.unskippable && skip && line.waitBeforeNext != -1f && line.waitBeforeNext < .25f) {
                 // Insert brief pause to weed out accidental key presses 
                 // from skipping lines too quickly
                 skip = false;
@@ -147,6 +148,7 @@ public class DialogController : MonoBehaviour
                 yield return Wait(line.waitBeforeNext, !unskippableLine);
             }
         }
+        currentDialog = null;
         Hide();
     }
 
@@ -210,12 +212,12 @@ public class DialogController : MonoBehaviour
             font.RequestCharactersInTexture(text, textElement.fontSize, textElement.fontStyle);
 
         float maxWidth = 0;
-        // A missing text element leaves maxWidth at 0, which would wrap every word.
+        // A missing text element leaves maxWidth at 0, and with no font every width counts as 0.
         if (textElement)
             maxWidth = textElement.rectTransform.rect.width;
 
         char[] chars = text.ToCharArray();
-        CharacterInfo charInfo;
+        CharacterInfo charInfo = new CharacterInfo();
 
         // Process newlines
         string processedText = string.Empty;
@@ -223,7 +225,8 @@ public class DialogController : MonoBehaviour
         for (int i = 0; i < chars.Length; ++i) {
             c = chars[i];
 
-            font.GetCharacterInfo(c, out charInfo, textElement.fontSize, textElement.fontStyle);
+            if (font)
+                font.GetCharacterInfo(c, out charInfo, textElement.fontSize, textElement.fontStyle);
             lineLength += charInfo.advance;
 
             // An explicit newline restarts the line-width count.
@@ -260,7 +263,8 @@ public class DialogController : MonoBehaviour
 
                     if (!isInTag) {
                         isInTag = other == '<';
-                        font.GetCharacterInfo(other, out charInfo, textElement.fontSize, textElement.fontStyle);
+                        if (font)
+                            font.GetCharacterInfo(other, out charInfo, textElement.fontSize, textElement.fontStyle);
                         wordLength += charInfo.advance;
                     } else {
                         if (other == '>') {

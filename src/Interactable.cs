@@ -64,6 +64,7 @@ public class Interactable : MonoBehaviour {
     public Vector3 carryOffset = Vector3.zero;
     public Vector3 carryRotation = Vector3.zero;
     private Color colorNormal;
+    private bool hasNormalColor;
     private Color colorCurrent;
     private Rigidbody rigidbody;
     private float originalMass;
@@ -102,6 +103,7 @@ public class Interactable : MonoBehaviour {
 
         // Collected in Awake so SetCarryLayer can switch every child collider.
         colliders = GetComponentsInChildren<Collider>();
+        DEFAULT_LAYER = gameObject.layer;
     }
     // Use this for initialization
     void Start() {
@@ -110,9 +112,10 @@ public class Interactable : MonoBehaviour {
             originalMass = rigidbody.mass;
         }
         renderers = GetComponentsInChildren<MeshRenderer>();
-        // Only the first renderer's colour is kept as the normal colour; without renderers it is
-        // white.
-        colorNormal = renderers.Length > 0 ? renderers[0].material.color : Color.white;
+        // Unless set before, e.g. by an Ingredient's config, only the first renderer's colour is
+        // kept as the normal colour; without renderers it is white.
+        if (!hasNormalColor)
+            colorNormal = renderers.Length > 0 ? renderers[0].material.color : Color.white;
         colorCurrent = colorNormal;
     }
 
@@ -138,8 +141,8 @@ public class Interactable : MonoBehaviour {
     }
 
     public void OnUse(Interactor sender) {
-        // Checks the local field, not the proxy's flag.
-        if(!canBeUsed) { return; }
+        // Checks the proxy's flag when there is one, as a Lockable sets it there.
+        if(!CanBeUsed) { return; }
         onUse.Invoke(sender, this);
         if(proxy) {
             proxy.OnUse(sender);
@@ -175,7 +178,7 @@ public class Interactable : MonoBehaviour {
 
     private void SetCarryLayer(bool isCarryLayer) {
         foreach(var col in colliders) {
-            // DEFAULT_LAYER is never assigned, so dropping puts everything on layer 0.
+            // Dropping puts every collider back on the layer the object had in Awake.
             col.gameObject.layer = isCarryLayer ? CARRY_LAYER : DEFAULT_LAYER;
         }
         gameObject.layer = isCarryLayer ? CARRY_LAYER : DEFAULT_LAYER;
@@ -194,6 +197,7 @@ public class Interactable : MonoBehaviour {
 
     public void setNormalColor(Color color) {
         colorNormal = color;
+        hasNormalColor = true;
     }
 
     private void SetTint(Color color) {

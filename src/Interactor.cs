@@ -305,8 +305,7 @@ public class Interactor : MonoBehaviour
                     if(!hitObj || hitObj != inter) {
                         var hittedChild = false;
                         foreach(Transform child in inter.transform) {
-                            // Only the last child's result is kept.
-                            hittedChild = hit2.collider.gameObject == child.gameObject;
+                            hittedChild = hittedChild || hit2.collider.gameObject == child.gameObject;
                         }
                         if(!hittedChild) {
                             continue;
@@ -338,8 +337,7 @@ public class Interactor : MonoBehaviour
         focusedObject = obj;
         if(obj) {
             focusedObject.OnFocus(this);
-            // Stores IsTooBig, not CanInteract, so the next Update often refocuses once.
-            lastInteractionPossible = IsTooBig(focusedObject);
+            lastInteractionPossible = CanInteract(focusedObject);
         }
         onFocusChange.Invoke(this, obj);
     }

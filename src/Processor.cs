@@ -147,7 +147,6 @@ public class Processor : MonoBehaviour {
         foreach (Recipe recipe in recipes) {
             if ((MatchInput(recipe)) && MatchCode(recipe)) {
                 currentOutput = recipe.output;
-                StartCoroutine(Timer(recipe.timer));
                 Debug.Log(gameObject.name + ": " + recipe.ToString());
                 processingRecipe = recipe;
                 onProcessStart.Invoke(recipe);
@@ -158,6 +157,8 @@ public class Processor : MonoBehaviour {
                 currentOutputPrefabIndex = indexPrefabList.Count == 1 ? indexPrefabList[0] : -1;
                 display.UpdateDisplayedIngredient(currentOutputPrefabIndex, substancePrefab);
                 indexPrefabList.Clear();
+                // Started last: a timer of zero or less finishes at once, after this set-up.
+                StartCoroutine(Timer(recipe.timer));
                 break;
             }
         }
@@ -172,12 +173,12 @@ public class Processor : MonoBehaviour {
                 // The input and output are copied here because inputList is cleared right after,
                 // while listeners such as Reverter keep this recipe.
                 onProcessStart.Invoke(new Recipe(new List<IngredientConfig>(inputList), new List<IngredientConfig>(randomOutput)));
-                this.StartCoroutine(Timer(this.standardTime / 2f));
                 inputList.Clear();
                 this.onIngredientsChanged.Invoke(inputList);
                 currentOutputPrefabIndex = indexPrefabList.Count == 1 ? indexPrefabList[0] : -1;
                 display.UpdateDisplayedIngredient(currentOutputPrefabIndex, substancePrefab);
                 indexPrefabList.Clear();
+                this.StartCoroutine(Timer(this.standardTime / 2f));
             }
         }
         this.Code = string.Empty;
@@ -314,13 +315,14 @@ public class Processor : MonoBehaviour {
     }
 
     /// <summary>
-    /// Every recipe input must be present, and the counts must be equal. Duplicates are checked
-    /// through Contains only, so the input [A, A] matches the contents [A, B].
+    /// Every recipe input must be present, and the counts must be equal. Each content counts for one
+    /// input only, so the input [A, A] does not match the contents [A, B].
     /// </summary>
     bool MatchInput(Recipe recipe) {
         int matched = 0;
+        List<IngredientConfig> unmatched = new List<IngredientConfig>(inputList);
         foreach (IngredientConfig ic in recipe.input) {
-            if (inputList.Contains(ic)) {
+            if (unmatched.Remove(ic)) {
                 matched++;
             }
             else {

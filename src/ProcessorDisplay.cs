@@ -41,6 +41,7 @@ public class ProcessorDisplay : MonoBehaviour {
         lockMeshes = false;
         if (currentMeshList != null) {
             UpdateFluids(currentMeshList);
+            currentMeshList = null;
         }
     }
 
@@ -81,10 +82,10 @@ public class ProcessorDisplay : MonoBehaviour {
         // Remove the previous ingredient if there is one.
         if (ingredientObject != null) {
             ingredientObject.SetActive(false);
+            Destroy(ingredientObject);
         }
 
-        // An index of -1 or one out of range clears the display. The previous object is only
-        // deactivated, not destroyed.
+        // An index of -1 or one out of range clears the display.
         if (prefabIndex == -1 || prefabs == null || prefabs.Length <= prefabIndex) {
             ingredientObject = null;
             return;

@@ -37,6 +37,7 @@ public class ScienceController : MonoBehaviour
     private List<IngredientConfig> usedIngredients = new List<IngredientConfig>();
     private int foundIngredients;
     private int foundRecipes;
+    private int maxHintsPossible;
 
     private void Start()
     {
@@ -256,7 +257,7 @@ public class ScienceController : MonoBehaviour
 
             //does this processor have fewer possible recipes?
             if ((minId == -1 && possibleRecipesForProcessors[i].Count > 0)
-                || (minId > -1 && possibleRecipesForProcessors[i].Count < possibleRecipesForProcessors[minId].Count))
+                || (minId > -1 && possibleRecipesForProcessors[i].Count > 0 && possibleRecipesForProcessors[i].Count < possibleRecipesForProcessors[minId].Count))
             {
                 minId = i;
             }
@@ -267,8 +268,7 @@ public class ScienceController : MonoBehaviour
         int cnt = 0;
         while (minId != -1)
         {
-            // Only reached when every processor's list is empty at the start; after an assignment
-            // minId is reset and is only set for a non-empty list.
+            // Not reached: minId is only ever set for a processor with a non-empty list.
             if (possibleRecipesForProcessors[minId].Count == 0)
             {
                 break;
@@ -356,7 +356,7 @@ public class ScienceController : MonoBehaviour
         }
 
         //Only spawn one hint object per recipe
-        int maxHintsPossible = Math.Max(0, recipeList.Count - hintTexts.Count);
+        maxHintsPossible = Math.Max(0, recipeList.Count - hintTexts.Count);
 
         i = 0;
         //first, spawn random hint objects
@@ -390,8 +390,6 @@ public class ScienceController : MonoBehaviour
             if (i >= recipeList.Count) break;
         }
 
-        // The HUD total here is maxHintsPossible, but the pickup handler reports recipeList.Count
-        // - 3.
         HUD.IncreaseFoundRecipes(0, maxHintsPossible);
         HUD.IncreaseFoundIngredients(0, startIngredients.Count);
     }
@@ -466,7 +464,7 @@ public class ScienceController : MonoBehaviour
     {
         // Removing the listener makes each hint count only once, even if picked up again.
         interactable.onPickUp.RemoveListener(IncreaseFoundRecipes);
-        HUD.IncreaseFoundRecipes(++foundRecipes, recipeList.Count - 3);
+        HUD.IncreaseFoundRecipes(++foundRecipes, maxHintsPossible);
     }
 
     public void IncreaseFoundIngredients(Interactor interactor, Interactable interactable)
@@ -490,9 +488,9 @@ public class ScienceController : MonoBehaviour
         return startIngredients.Count;
     }
 
-    public int GetStartRecipesCount() //distributables do not count as recipes for this
+    public int GetStartRecipesCount() //recipes on the preset hint texts need no finding
     {
-        return recipeList.Count - 3;
+        return maxHintsPossible;
     }
 
     /*

@@ -169,6 +169,7 @@ public class Shrinking : MonoBehaviour {
                 // event; otherwise the rate goes to zero, so the event fires only once.
                 if (!config.sandboxMode && progress >= 1.0f) {
                     shrinkRate = 0.0f;
+                    SetProgress(progress);
                     onMinimumReached.Invoke();
                 } else if (progress != shrinkProgress) {
                     SetProgress(progress);

@@ -50,6 +50,8 @@ public class SoundOnCollision : MonoBehaviour
         {
             return;
         }
+        // A body destroyed inside the trigger sends no exit, so it is dropped here.
+        triggerers.RemoveAll(t => !t.rigidbody);
         for (var i = 0; i < triggerers.Count; i++)
         {
             var item = triggerers[i];

@@ -9,10 +9,11 @@ public class TimeHelper
     /// </summary>
     public static string ToString(float seconds)
     {
+        // Rounded to hundredths first, so 59.996 carries over to "01:00:00".
+        seconds = Mathf.Round(seconds * 100F) / 100F;
         int minutes = Mathf.FloorToInt(seconds / 60F);
         seconds -= (60 * minutes);
         int textIntseconds = Mathf.FloorToInt(seconds);
-        // Rounding can give 100 hundredths, e.g. 59.996 gives "00:59:100".
         int milliseconds = Mathf.RoundToInt((seconds - textIntseconds) * 100F);
         return string.Format("{0:D2}:{1:D2}:{2:D2}", minutes, textIntseconds, milliseconds);
 
