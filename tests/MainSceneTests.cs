@@ -109,6 +109,12 @@ public class MainSceneTests : GameTest
         Run("key Escape");
         Assert.Contains("IngredientsPauseCount: 0/" + start.Count, Screen());
         Assert.Contains("RecipesPauseCount: 0/0", Screen());
+
+        // A machine that fits no recipe, listed after ones that do, leaves them their recipes.
+        ScienceController second = Object.Instantiate(science);
+        second.processors = science.processors.Concat(new[] { Find<Processor>("WaterDispenser") }).ToArray();
+        Run("wait 0.1");
+        Assert.Equal(2 * easy.gameLength, science.processors.Sum(p => p.recipes.Count));
     }
 
     /// <summary>Moves the mouse sideways for one frame and returns how far the view turned.</summary>
@@ -259,6 +265,17 @@ public class MainSceneTests : GameTest
         Run("wait 0.3");
         Assert.Single(Loose(), i => i.GetConfig().ingredientName == "??????");
 
+        // A recipe that needs one input twice doesn't take it once with another.
+        Processor heater = Find<Processor>("Heater");
+        IngredientConfig twice = science.solutions[0], salt = science.distributables[1];
+        heater.AssignRecipe(new Recipe(new List<IngredientConfig> { twice, twice }, 1f, "11", salt));
+        PutIn(Spawn(twice, "Heater"), "Heater");
+        PutIn(Spawn(science.distributables[2], "Heater"), "Heater");
+        Activate(heater, "11");
+        Run("wait " + (heater.standardTime / 2f + 0.1f));
+        Assert.DoesNotContain(Loose(), i => i.GetConfig() == salt);
+        Assert.Equal(2, Loose().Count(i => i.GetConfig().ingredientName == "??????"));
+
         // "Take" gets the last ingredient back out.
         IngredientConfig back = science.distributables[0];
         PutIn(Spawn(back, "Destillator"), "Destillator");
@@ -403,6 +420,15 @@ public class MainSceneTests : GameTest
         Assert.All(text.text.Replace("<b>", "").Replace("</b>", "").Split('\n'), l => Assert.True(l.Length * 7 <= 400));
         Assert.Contains("\n", text.text);
 
+        // Skipping a line that waits until skipped shows it whole, then waits for a new skip.
+        Dialog waiting = ScriptableObject.CreateInstance<Dialog>();
+        waiting.lines = new[] { new DialogLine { text = "Wait for me.", waitBeforeNext = -1f }, new DialogLine { text = "Next." } };
+        dialogs.StartDialog(waiting);
+        Run("wait 0.1", "click DialogSkip", "wait 1");
+        Assert.Equal("Wait for me.", text.text);
+        Run("click DialogSkip", "wait 0.5");
+        Assert.Equal("Next.", text.text);
+
         // A carried key solution, then the first process while ingredients are still unfound.
         string solution = Spawn(science.solutions[0], "Destillator");
         Run("goto " + solution, "wait 0.1", "hold Mouse1");
@@ -424,6 +450,11 @@ public class MainSceneTests : GameTest
         Object.FindObjectOfType<Shrinking>().SetProgress(0.5f);
         Assert.Equal("Size120", dialogs.GetCurrentDialog().name);
         Assert.Single(commentary.triggerOnSize);
+
+        // Commentary with no solution processor has no keys to find in what is carried.
+        new GameObject("Commentary", typeof(AudioSource), typeof(DialogController), typeof(CommentaryController));
+        Run("release Mouse1", "goto " + Place(Loose().First(i => !i.GetConfig().IsRandom()).gameObject, "Reverter"), "wait 0.1", "hold Mouse1");
+        Assert.NotNull(Object.FindObjectOfType<Interactor>().GetCarrying());
     }
 
     [Fact]

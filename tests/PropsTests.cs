@@ -73,6 +73,12 @@ public class PropsTests : GameTest
         Run("wait 1");
         Assert.Equal(2, AudioSource.playedAtPoint.Count - before);
         Assert.Equal("Crunch", AudioSource.playedAtPoint[before + 1].clip.name);
+        // A body destroyed in the bed is let go of.
+        var pebble = new GameObject("Pebble", typeof(Rigidbody), typeof(BoxCollider));
+        pebble.transform.position = new Vector3(28f, 0.5f, 0f);
+        Run("wait 0.1");
+        UnityEngine.Object.Destroy(pebble);
+        Run("wait 0.1");
 
         // The bottle rides the moving cart (layer 11), and once off it no longer follows.
         var cart = Find<Rigidbody>("Cart");

@@ -20,6 +20,7 @@ public class RulesTests : GameTest
         // One inch or less keeps two decimals.
         Assert.Equal("0.79\"", RulerHelper.ToImperial(2f));
         Assert.Equal("01:15:46", TimeHelper.ToString(75.456f));
+        Assert.Equal("01:00:00", TimeHelper.ToString(59.996f));
     }
 
     [Fact]

@@ -165,7 +165,8 @@ namespace UnityEngine
         internal bool awoken, enabledCalled, started;
 
         public GameObject gameObject { get { return owner; } internal set { owner = value; } }
-        public Transform transform { get { return owner.transform; } }
+        /// <summary>As in Unity, a destroyed component's transform can no longer be reached.</summary>
+        public Transform transform { get { if (destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it."); return owner.transform; } }
         public override string name { get { return owner != null ? owner.name : base.name; } set { if (owner != null) owner.name = value; else base.name = value; } }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
@@ -241,4 +242,8 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
 }
