@@ -85,11 +85,7 @@ public class ControlSettingsController : MonoBehaviour {
         // Clear old handlers so calling Init again does not stack listeners.
         button.onClick.RemoveAllListeners();
         button.onClick.AddListener(() => {
-            if (listenForKeyCoroutine != null) {
-                StopCoroutine(listenForKeyCoroutine);
-                buttonMap[listeningInputName].enabled = true;
-                SetButtonLabel(buttonMap[listeningInputName], CustomInput.GetKeyCode(listeningInputName));
-            }
+            Apply();
             listeningInputName = inputName;
             listenForKeyCoroutine = StartCoroutine(RebindKey(button, inputName));
         });
