@@ -152,7 +152,7 @@ public class ControlSettingsController : MonoBehaviour {
         SetButtonLabel(button, key == KeyCode.None ? string.Empty : key.ToString());
     }
     private void SetButtonLabel(Button button, string text) {
-        ((TextMeshProUGUI) button.GetComponentInChildren<TextMeshProUGUI>()).text = text;
+        button.GetComponentInChildren<TextMeshProUGUI>().text = text;
     }
 
     /**

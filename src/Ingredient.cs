@@ -39,8 +39,7 @@ public class Ingredient : MonoBehaviour
             // Uses .material, which gives this renderer its own material instance, so other
             // ingredients keep their colour.
             fluidRenderer.material.color = config.color;
-            Color emis = config.color;
-            fluidRenderer.material.SetColor("_EmissionColor", emis);
+            fluidRenderer.material.SetColor("_EmissionColor", config.color);
         }
         GetComponent<Interactable>().setNormalColor(config.color);
     }

@@ -283,7 +283,7 @@ public class Interactor : MonoBehaviour
                 continue;
             }
 
-            var inter = (Interactable)closeInteractables[i];
+            var inter = closeInteractables[i];
             if(!inter) {
                 Debug.LogWarning("This shouldn't happen. But it does. Sad.");
                 continue;

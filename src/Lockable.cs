@@ -27,7 +27,7 @@ public class Lockable : MonoBehaviour
         interactable.CanBeFocused = !isLocked;
         if(lockPrefab != null)
         {
-            lockObject = (GameObject)Instantiate(lockPrefab, gameObject.transform);
+            lockObject = Instantiate(lockPrefab, gameObject.transform);
             // localLockPosition is required when lockPrefab is set.
             lockObject.transform.position = localLockPosition.position;
             lockObject.transform.rotation = localLockPosition.rotation;

@@ -202,8 +202,7 @@ public class PostProcessingSettingsController : MonoBehaviour
         // Picking "Custom" keeps the current settings.
         if (index >= config.postProcessingPresets.Length)
             return;
-        var preset = config.postProcessingPresets[index].preset;
-        ApplySettings(preset);
+        ApplySettings(config.postProcessingPresets[index].preset);
     }
 
     public void OnAntialiasingChanged(int index) {
