@@ -190,9 +190,9 @@ public class Processor : MonoBehaviour {
     /// </summary>
     private void FinishProcess() {
         foreach (IngredientConfig ic in currentOutput) {
-            GameObject tmpprefab = currentOutputPrefabIndex > -1 ? substancePrefab[currentOutputPrefabIndex] : ScienceController.Rand<GameObject>(substancePrefab);
-            GameObject outputgameobject = Instantiate(tmpprefab, spawnPoint.position, spawnPoint.rotation, null);
-            Ingredient ingredient = outputgameobject.GetComponent<Ingredient>();
+            GameObject prefab = currentOutputPrefabIndex > -1 ? substancePrefab[currentOutputPrefabIndex] : ScienceController.Rand(substancePrefab);
+            GameObject outputObject = Instantiate(prefab, spawnPoint.position, spawnPoint.rotation, null);
+            Ingredient ingredient = outputObject.GetComponent<Ingredient>();
             ingredient.SetConfig(ic);
         }
 
@@ -427,13 +427,13 @@ public class Processor : MonoBehaviour {
             return null;
         }
 
-        GameObject outputgameobject = Instantiate(GetLatestPrefab(), spawnPoint.position, spawnPoint.rotation, null);
-        Ingredient ingredient = outputgameobject.GetComponent<Ingredient>();
+        GameObject outputObject = Instantiate(GetLatestPrefab(), spawnPoint.position, spawnPoint.rotation, null);
+        Ingredient ingredient = outputObject.GetComponent<Ingredient>();
         ingredient.SetConfig(GetLatestIngredient());
 
         RemoveLatestIngredient();
 
-        return outputgameobject.GetComponent<Rigidbody>();
+        return outputObject.GetComponent<Rigidbody>();
     }
 
     public bool IsProcessing() {

@@ -83,7 +83,7 @@ public class ScienceController : MonoBehaviour
 
         //Number of start ingredients       
         int numberOfStartIngredients = solutions.Length
-                                       + Convert.ToInt32(Math.Floor((double)(gameLength / 3)));
+                                       + gameLength / 3;
         Debug.Log("Amount of start ingredients is " + numberOfStartIngredients);
         // Redraws on a duplicate by stepping i back, so this never ends if
         // numberOfStartIngredients exceeds ingredients.Length.
@@ -212,20 +212,20 @@ public class ScienceController : MonoBehaviour
                 currentList.Add(distributables[num]);
             }
 
-            int numtwo = -1;
+            int outputIndex = -1;
             // Only non-start items can be outputs; while any solution is still open, index 0 is
             // taken, and solutions are listed first, so they are produced by the last steps of
             // play.
-            while (numtwo == -1 || startIngredients.Contains(currentIngredients[numtwo]))
+            while (outputIndex == -1 || startIngredients.Contains(currentIngredients[outputIndex]))
             {
-                if(GetClosure(currentIngredients, solutions.ToList()).Count > 0)
-                    numtwo = 0; //immediate progress stuff comes first
+                if(GetIntersection(currentIngredients, solutions.ToList()).Count > 0)
+                    outputIndex = 0; //immediate progress stuff comes first
                 else
-                    numtwo = rnd.Next(0, currentIngredients.Count);
+                    outputIndex = rnd.Next(0, currentIngredients.Count);
             }
-            Recipe r = new Recipe(currentList, currentIngredients[numtwo]);
+            Recipe r = new Recipe(currentList, currentIngredients[outputIndex]);
             recipeList.Add(r);
-            currentIngredients.RemoveAt(numtwo);
+            currentIngredients.RemoveAt(outputIndex);
             // Distributables are excluded, so they never become outputs of later recipes and are
             // not tracked as used.
             currentIngredients.AddRange(GetDifference(currentList, distributables.ToList()));
@@ -382,8 +382,8 @@ public class ScienceController : MonoBehaviour
         {
             // Width of the text in world units, taking every parent's scale into account; below
             // 0.5 a shorter hint form is requested.
-            var canvas = t.rectTransform.sizeDelta.x * getUpperScaledSizeX(t.transform);
-            t.text = recipeList[i].ToHintString(canvas < 0.5f);
+            var worldWidth = t.rectTransform.sizeDelta.x * getUpperScaledSizeX(t.transform);
+            t.text = recipeList[i].ToHintString(worldWidth < 0.5f);
             i++;
             // Stops once every recipe has a hint; if there are more texts than recipes, the extra
             // texts keep their current text.
@@ -496,14 +496,14 @@ public class ScienceController : MonoBehaviour
     /*
      * All elements in a which are in b
      */
-    public static List<T> GetClosure<T>(List<T> a, List<T> b)
+    public static List<T> GetIntersection<T>(List<T> a, List<T> b)
     {
-        List<T> closure = new List<T>();
+        List<T> intersection = new List<T>();
         foreach (T t in a)
         {
-            if (b.Contains(t)) closure.Add(t);
+            if (b.Contains(t)) intersection.Add(t);
         }
-        return closure;
+        return intersection;
     }
 
     /// <summary>
