@@ -45,8 +45,7 @@ public class ShrinkingHud : MonoBehaviour
         root.hierarchyCapacity = maxMarkers;
         for (var i = 0; i < maxMarkers; i++)
         {
-            var marker = Instantiate(markerPrefab, root);
-            markers[i] = marker;
+            markers[i] = Instantiate(markerPrefab, root);
         }
         var shrinking = FindObjectOfType<Shrinking>();
         shrinking.onShrink.AddListener(onShrink);
@@ -85,10 +84,10 @@ public class ShrinkingHud : MonoBehaviour
         }
     }
 
-    void ShowValueFormarkers(int interval, bool isMetric)
+    void ShowValuesForMarkers(int interval, bool isMetric)
     {
         var text = string.Empty;
-        var interv = interval;
+        var labelInterval = interval;
         for (int i = 0; i < markers.Length; i++)
         {
             bool show = false;
@@ -97,11 +96,11 @@ public class ShrinkingHud : MonoBehaviour
                 // The first 20 metric markers are labelled every 5; after that, every interval.
                 if (i < 20)
                 {
-                    interv = 5;
+                    labelInterval = 5;
                 }
                 else
                 {
-                    interv = interval;
+                    labelInterval = interval;
                 }
                 text = i + " cm";
             }
@@ -112,16 +111,16 @@ public class ShrinkingHud : MonoBehaviour
                 if (i > 12)
                 {
                     text = (i / 12) + "'";
-                    interv = interval;
+                    labelInterval = interval;
                 }
                 else
                 {
-                    interv = 3;
+                    labelInterval = 3;
                     text = i + "\"";
                 }
             }
             // Labelled markers are drawn 50 wide, the rest 30.
-            show = i % interv == 0;
+            show = i % labelInterval == 0;
             var markerText = markers[i].GetComponent<ShrinkingHudMarker>();
             if (show)
             {
@@ -167,21 +166,21 @@ public class ShrinkingHud : MonoBehaviour
             warningMarker.localScale = new Vector3(1f, scale, 0);
         }
 
-        string strPos;
+        string sizeText;
         // With the shrink, scale drops below 1 and the shown size grows: startSize 10 at scale 0.5
         // reads 20.
-        float pos2 = startSize / scale;
-        if (unitOfMeasure == global::UnitOfMeasure.Imperial)
+        float shownSize = startSize / scale;
+        if (unitOfMeasure == UnitOfMeasure.Imperial)
         {
             // Values under 12 * 2.54 (one foot in cm) use the short form that ToImperial takes a
             // flag for.
-            strPos = RulerHelper.ToImperial(pos2, pos2 < 12 * 2.54f);
+            sizeText = RulerHelper.ToImperial(shownSize, shownSize < 12 * 2.54f);
         }
         else
         {
-            strPos = RulerHelper.ToMetric(pos2, true);
+            sizeText = RulerHelper.ToMetric(shownSize, true);
         }
-        displayText.text = strPos;
+        displayText.text = sizeText;
     }
 
     void onShrink(float progress, float scale)
@@ -197,14 +196,14 @@ public class ShrinkingHud : MonoBehaviour
         // Called before isImperial and the unit change below are set, so it uses the old state.
         UpdateWarningMarker();
         ruler.isImperial = !useMetric;
-        ShowValueFormarkers(useMetric ? 10 : 12, useMetric);
+        ShowValuesForMarkers(useMetric ? 10 : 12, useMetric);
         if (useMetric)
         {
-            unitOfMeasure = global::UnitOfMeasure.Metric;
+            unitOfMeasure = UnitOfMeasure.Metric;
         }
         else
         {
-            unitOfMeasure = global::UnitOfMeasure.Imperial;
+            unitOfMeasure = UnitOfMeasure.Imperial;
         }
         UpdatePositions();
     }

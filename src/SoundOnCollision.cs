@@ -68,12 +68,12 @@ public class SoundOnCollision : MonoBehaviour
         }
     }
 
-    bool AlreadyTriggering(SoundTriggerer crb)
+    bool AlreadyTriggering(SoundTriggerer triggerer)
     {
         // Compared by rigidbody, so a body with several colliders is added only once.
         foreach (var tr in triggerers)
         {
-            if (tr.rigidbody == crb.rigidbody)
+            if (tr.rigidbody == triggerer.rigidbody)
             {
                 return true;
             }
@@ -159,7 +159,7 @@ public class SoundOnCollision : MonoBehaviour
         {
             // Throws if the chosen array is empty; Range's max is exclusive, so every clip can be
             // picked.
-            return highImpactSounds[UnityEngine.Random.Range(0, highImpactSounds.Length)];
+            return highImpactSounds[Random.Range(0, highImpactSounds.Length)];
         }
         return lowImpactSounds[Random.Range(0, lowImpactSounds.Length)];
     }
