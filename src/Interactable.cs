@@ -71,7 +71,7 @@ public class Interactable : MonoBehaviour {
     private bool isFocused;
     private Collider[] colliders;
     private const int CARRY_LAYER = 10;
-    private int DEFAULT_LAYER;
+    private int defaultLayer;
 
     
     public InteractionEvent onFocus;
@@ -103,7 +103,7 @@ public class Interactable : MonoBehaviour {
 
         // Collected in Awake so SetCarryLayer can switch every child collider.
         colliders = GetComponentsInChildren<Collider>();
-        DEFAULT_LAYER = gameObject.layer;
+        defaultLayer = gameObject.layer;
     }
     // Use this for initialization
     void Start() {
@@ -164,7 +164,7 @@ public class Interactable : MonoBehaviour {
     public void OnDrop() {
         if(rigidbody) {
             rigidbody.mass = originalMass;
-            var player = ((FirstPersonController)FindObjectOfType(typeof(FirstPersonController)));
+            var player = FindObjectOfType<FirstPersonController>();
             var playerShrinking = player.GetComponent<Shrinking>();
             var progress = playerShrinking.GetProgress();
             var walkSpeed = player.GetWalkSpeed();
@@ -179,9 +179,9 @@ public class Interactable : MonoBehaviour {
     private void SetCarryLayer(bool isCarryLayer) {
         foreach(var col in colliders) {
             // Dropping puts every collider back on the layer the object had in Awake.
-            col.gameObject.layer = isCarryLayer ? CARRY_LAYER : DEFAULT_LAYER;
+            col.gameObject.layer = isCarryLayer ? CARRY_LAYER : defaultLayer;
         }
-        gameObject.layer = isCarryLayer ? CARRY_LAYER : DEFAULT_LAYER;
+        gameObject.layer = isCarryLayer ? CARRY_LAYER : defaultLayer;
     }
 
     public void Freeze()

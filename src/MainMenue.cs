@@ -281,7 +281,7 @@ public class MainMenue : MonoBehaviour
     {
         ResolutionOption res = resolutions[resolutionIndex];
 
-        List<string> imRates = new List<string>();
+        List<string> rateOptions = new List<string>();
         int curRate = 0;
         for (int i = 0; i < res.refreshRates.Count; i++)
         {
@@ -292,10 +292,10 @@ public class MainMenue : MonoBehaviour
             {
                 curRate = i;
             }
-            imRates.Add(rate + " Hz");
+            rateOptions.Add(rate + " Hz");
         }
         rateDropdown.ClearOptions();
-        rateDropdown.AddOptions(imRates);
+        rateDropdown.AddOptions(rateOptions);
         rateDropdown.RefreshShownValue();
         rateDropdown.value = curRate;
 
@@ -535,10 +535,10 @@ public class MainMenue : MonoBehaviour
         endHeightSlider.value = (diff.endHeight - 1) / 3;
     }
 
-    private void SliderEnabled(Slider slider, bool var)
+    private void SliderEnabled(Slider slider, bool interactable)
     {
         // Set interactability
-        slider.interactable = var;
+        slider.interactable = interactable;
     }
 
     public void SetCurve(int curveIndex)

@@ -25,6 +25,6 @@ public class Play
 
     public override string ToString()
     {
-        return string.Format("[Person: Id={0}, Level={1}, Difficulty={2},  Size={3}, Time={4}], Won={5}", Id, Level, Difficulty, Size, Time, Won);
+        return string.Format("[Play: Id={0}, Level={1}, Difficulty={2},  Size={3}, Time={4}], Won={5}", Id, Level, Difficulty, Size, Time, Won);
     }
 }

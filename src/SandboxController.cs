@@ -179,9 +179,9 @@ public class SandboxController : MonoBehaviour
     }
 
     //on scale change, update scale of player
-    private void OnScaleChange(float size)
+    private void OnScaleChange(float progress)
     {
-        shrinking.SetProgress(size);
+        shrinking.SetProgress(progress);
         UpdateScaleLabel();
     }
 
@@ -242,7 +242,7 @@ public class SandboxController : MonoBehaviour
         float height = GetMinHeightValue();
         string minHeightText = config.useMetricUnits 
             ? RulerHelper.ToMetric(height, height < 1f) 
-            : RulerHelper.ToImperial(height, height < 2.5400002f);
+            : RulerHelper.ToImperial(height, height < RulerHelper.INCH_IN_CM);
 
         minHeightSliderLabel.text = "Min Height: " + minHeightText;
     }

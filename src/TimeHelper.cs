@@ -13,9 +13,9 @@ public class TimeHelper
         seconds = Mathf.Round(seconds * 100F) / 100F;
         int minutes = Mathf.FloorToInt(seconds / 60F);
         seconds -= (60 * minutes);
-        int textIntseconds = Mathf.FloorToInt(seconds);
-        int milliseconds = Mathf.RoundToInt((seconds - textIntseconds) * 100F);
-        return string.Format("{0:D2}:{1:D2}:{2:D2}", minutes, textIntseconds, milliseconds);
+        int wholeSeconds = Mathf.FloorToInt(seconds);
+        int hundredths = Mathf.RoundToInt((seconds - wholeSeconds) * 100F);
+        return string.Format("{0:D2}:{1:D2}:{2:D2}", minutes, wholeSeconds, hundredths);
 
     }
 }

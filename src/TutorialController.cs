@@ -34,9 +34,9 @@ public class TutorialController : MonoBehaviour
 
     private void Start()
     {
-        foreach(GameObject gameObject in draconium)
+        foreach(GameObject draconiumObject in draconium)
         {
-            gameObject.SetActive(false);
+            draconiumObject.SetActive(false);
         }
         if (hintClipboard)
         {
